@@ -1,0 +1,10 @@
+using UnityEngine;
+using VRTK;
+
+/// <summary>
+/// Empty component with no fields or methods.
+/// </summary>
+public class GraphicsManager : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; only its presence matters.
+/// </summary>
+public class MaterialOnGenerationChange : MonoBehaviour
+{
+}
