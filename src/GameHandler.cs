@@ -175,7 +175,7 @@ public class GameHandler : MonoBehaviour
     }
 
     // Sp ieler an gegebene Position teleportieren, wenn precision = true, dann ist die Position genau dort wo der Spieler ist (kann zu Problemen führen, wenn der Spieler gegen Wand teleportiert wird und die Wand keinen collider in diesem Bereich hat, dann kann er durch die Wand durch)
-    public void TeleportTo(Vector3 position, bool precision)
+    public void TeleportTo(Vector3 position, bool precision = false)
     {
         cameraRig.transform.position = position;
         if (precision)
@@ -538,7 +538,7 @@ public class GameHandler : MonoBehaviour
         }
     }
 
-    public void DoHapticPulse(bool left, float strength, float duration, float pulseInterval)
+    public void DoHapticPulse(bool left, float strength, float duration, float pulseInterval = .01f)
     {
         if (left)
         {
@@ -593,7 +593,7 @@ public class GameHandler : MonoBehaviour
         StartCoroutine(playerLiving.ApplyPotion(potiontype, duration));
     }
 
-    public void ShowItemHightlightInfo(bool show, GameObject interactingObject, ItemBase item)
+    public void ShowItemHightlightInfo(bool show, GameObject interactingObject, ItemBase item = null)
     {
         // A null interacting object leaves the highlight unchanged, even for a hide request.
         if (interactingObject == null)

@@ -190,7 +190,7 @@ public class LivingBase : MonoBehaviour
         return true;
     }
 
-    public virtual float DoHit(GameObject _source, int _damage, ATTACKTYPE _attackType, Vector3 _hitPos, bool _critical = false)
+    public virtual float DoHit(GameObject _source, int _damage, ATTACKTYPE _attackType, Vector3 _hitPos = default(Vector3), bool _critical = false)
     {
         // A hit that lands during the cooldown, or on an invincible target, does nothing and
         // returns 0.
@@ -386,7 +386,7 @@ public class LivingBase : MonoBehaviour
         }
     }
 
-    public void DoEffectHit(float dmg, ATTACKTYPE type)
+    public void DoEffectHit(float dmg, ATTACKTYPE type = ATTACKTYPE.UNDEFINED)
     {
         if (_effectHandler != null)
         {

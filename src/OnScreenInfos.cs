@@ -31,7 +31,7 @@ public class OnScreenInfos : MonoBehaviour
         StartCoroutine(FadeInOutRoutine(_duration));
     }
 
-    public void ShowOnScreenInfo(string _title, string _subtitle, float _duration = 3f)
+    public void ShowOnScreenInfo(string _title, string _subtitle = "", float _duration = 3f)
     {
         ShowOnScreenInfo(_title, _subtitle, _duration, defaultColor);
     }

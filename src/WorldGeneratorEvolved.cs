@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using RoomCreator;
-using TileCreator;
+using static RoomCreator;
+using static TileCreator;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -228,8 +228,8 @@ public class WorldGeneratorEvolved : MonoBehaviour
 
     [HeaderAttribute("Configuration")] public BuildingBlock[] buildingBlocks;
     public TileRepresentation[] buildingTiles;
-    public TileCreator.TileCreator tileCreator;
-    public RoomCreator.RoomCreator roomCreator;
+    public TileCreator tileCreator;
+    public RoomCreator roomCreator;
 
     #endregion
 
