@@ -219,8 +219,9 @@ public class Commands
     }
 
     /// <summary>
-    /// The screen: the IMGUI lines, then every active UI text, TMP text and text mesh, and every
-    /// active image with its sprite (and fill amount when not full), grouped by root object.
+    /// The screen: the IMGUI lines, then every active UI text, TMP text and text mesh, every
+    /// dropdown (value and options) and toggle, and every active image with its sprite (and fill
+    /// amount when not full), grouped by root object.
     /// </summary>
     public void Show()
     {
@@ -275,7 +276,18 @@ public class Commands
             var tmp = g.GetComponent<TMP_Text>();
             var mesh = g.GetComponent<TextMesh>();
             var img = g.GetComponent<Image>();
-            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+            var drop = g.GetComponent<TMP_Dropdown>();
+            var toggle = g.GetComponent<Toggle>();
+            if (drop != null)
+            {
+                item = "[dropdown] " + g.name + ": " + (drop.value >= 0 && drop.value < drop.options.Count ? drop.options[drop.value].text : "")
+                    + " (" + string.Join(", ", drop.options.Select(o => o.text)) + ")";
+            }
+            else if (toggle != null)
+            {
+                item = "[toggle] " + g.name + ": " + (toggle.isOn ? "on" : "off");
+            }
+            else if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
             {
                 item = "[text] " + g.name + ": " + text.text;
             }

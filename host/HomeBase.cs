@@ -33,6 +33,7 @@ public static class HomeBase
         Add<InteractGenerateDungeon>(entrance, e => { e.activateIfInHomeBase = true; e.generateSound = Clip("generate"); });
         Box(entrance, new Vector3(2, 3, 1), true, new Vector3(0, 1.5f, 0));
         gh.progressHandler.globalProgressCheckers = HomeBaseProps(home, gh);
+        gh.homeBaseObject = home;
         gh.positionToTeleportOnStartup = startPos.transform;
         gh.dungeonMap = BuildDungeonMap();
     }

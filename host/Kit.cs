@@ -209,7 +209,7 @@ public static class Kit
             }
             foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                if (f.IsInitOnly || f.IsNotSerialized)
+                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false))
                 {
                     continue;
                 }
@@ -238,7 +238,7 @@ public static class Kit
     {
         return ft.IsClass && !ft.IsAbstract && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft != typeof(string)
             && !ft.IsArray && !ft.IsGenericType && !typeof(Delegate).IsAssignableFrom(ft)
-            && (ft.IsSerializable || ft.Namespace == "UnityEngine.Events") && ft.GetConstructor(Type.EmptyTypes) != null
+            && (ft.IsDefined(typeof(SerializableAttribute), false) || ft.Namespace == "UnityEngine.Events") && ft.GetConstructor(Type.EmptyTypes) != null
             && (ft.Assembly != typeof(GameObject).Assembly || ft.Namespace == "UnityEngine.Events");
     }
 

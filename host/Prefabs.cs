@@ -1,4 +1,5 @@
 // The start: prefab templates (items, weapons, effects, UI pieces, enemies), built under Engine.PrefabMode.
+#pragma warning disable CS0612, CS0618 // the game marks some classes obsolete; the scene still holds them
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 // The start: weapon, projectile and enemy templates.
+#pragma warning disable CS0612, CS0618 // the game marks some classes obsolete; the scene still holds them
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -256,8 +257,12 @@ public static partial class Prefabs
             Body(sword, true, false);
             var es = Add<EnemySword>(sword, s => { s.swingSound = Clip("swing"); s.damageOnPlayer = 1; });
             e.attackDistance = 1.5f;
+            var aim = Obj("AimBone", g, new Vector3(0, 1.2f, 0));
+            var ik = Add<RootMotion.FinalIK.AimIK>(g);
+            ik.solver.transform = aim.transform;
             AddAi<AIHumanoidAttack>(g, a =>
             {
+                a.ik = ik;
                 a.moveSpeed = 1.5f;
                 a.enemySword = es;
                 a.attackInfos = new[] { new AIHumanoidAttack.AttackInfos { animationId = "attack", attackTime = 1f } };

@@ -1,4 +1,5 @@
 // The start: world templates: grounds, ceilings, walls, doors and the building blocks rooms name.
+#pragma warning disable CS0612, CS0618 // the game marks some classes obsolete; the scene still holds them
 using System;
 using System.Collections.Generic;
 using System.Linq;

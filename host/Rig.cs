@@ -50,9 +50,6 @@ public static class Rig
         Add<Camera>(p.headset);
         Add<PostProcessingBehaviour>(p.headset);
         p.tunnel = Add<VRTK_TunnelOverlay>(p.headset, t => t.enabled = false);
-        // The head's collider: traps and room activators look for PlayerCollisionObject.
-        var head = Obj("HeadCollider", p.headset, Vector3.zero, "PlayerCollisionObject");
-        Add<SphereCollider>(head, s => { s.radius = 0.2f; s.isTrigger = true; });
 
         p.spectatorCam = Obj("SpectatorCam", p.rig, new Vector3(0, 1.7f, -1));
         Add<Camera>(p.spectatorCam, c => c.enabled = true);
@@ -62,8 +59,10 @@ public static class Rig
         p.left = BuildHand(p.rig, true);
         p.right = BuildHand(p.rig, false);
 
-        // The player's body: follows the headset 0.9 below it (PlayerLiving.Update); tagged Player.
-        var body = Obj("Player", (Transform)null, HomeBase.StartPos + new Vector3(0, 0.8f, 0), "Player");
+        // The player's body: follows the headset 0.9 below it (PlayerLiving.Update). Its tag is
+        // PlayerCollisionObject (a player tag for Util.IsPlayerTag, and the one traps and room
+        // activators look for); enemies touching it find the PlayerLiving on the same object.
+        var body = Obj("Player", (Transform)null, HomeBase.StartPos + new Vector3(0, 0.8f, 0), "PlayerCollisionObject");
         Add<CapsuleCollider>(body, c => { c.radius = 0.25f; c.height = 1.6f; c.isTrigger = true; });
         Body(body, true, false);
         var hitEffect = Add<PlayerHitEffect>(Obj("PlayerHitEffect", body), h => h.playerHitSound = Clip("player_hit"));
@@ -129,7 +128,7 @@ public static class Rig
         h.events = Add<VRTK_ControllerEvents>(h.controller);
         Add<VRTK_InteractTouch>(h.controller);
         Add<VRTK_InteractGrab>(h.controller);
-        var use = Type.GetType("VRTK.VRTK_InteractUse, Plugins");
+        var use = typeof(VRTK_ControllerEvents).Assembly.GetType("VRTK.VRTK_InteractUse");
         if (use != null)
         {
             SerializedDefaults(h.controller.AddComponent(use), 0);
@@ -163,7 +162,7 @@ public static class Rig
         Add<DisableDefaultControllerModel>(Obj(side + "DefaultModel", h.controller));
 
         // The physics hand: an empty hand punches (HandBase is a SwordBase).
-        h.hand = Obj(side + "Hand", h.controller, Vector3.zero, "PlayerWeapon");
+        h.hand = Obj(side + "Hand", h.controller, Vector3.zero, "PlayerHands"); // ArrowPullback grabs the string with "PlayerHands"
         var handRb = Body(h.hand, false, false);
         Box(h.hand, new Vector3(0.08f, 0.08f, 0.12f));
         Art(h.hand);

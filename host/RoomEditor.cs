@@ -35,7 +35,9 @@ public static class RoomEditor
 
         var canvasGo = Canvas("ModderScreenCanvas", (GameObject)null);
         var canvas = canvasGo.GetComponent<Canvas>();
+        // The camera's view fills the screen, so mouse positions map straight onto it.
         var view = UIObj("View", canvasGo);
+        view.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
         var viewImg = Add<RawImage>(view);
         Add<ModCamRenderTexture>(view, m => m.goalCam = cam);
 

@@ -382,9 +382,16 @@ namespace UnityEngine
             return GetComponentInChildren<T>(false);
         }
 
+        // The object searched from counts whatever its state (the room editor searches a panel
+        // it has just hidden); below it, inactive objects are skipped unless includeInactive.
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            if (!includeInactive && !_activeInHierarchy)
+            return FindInChildren<T>(includeInactive, true);
+        }
+
+        private T FindInChildren<T>(bool includeInactive, bool isRoot)
+        {
+            if (!includeInactive && !isRoot && !_activeSelf)
             {
                 return default(T);
             }
@@ -396,7 +403,7 @@ namespace UnityEngine
             List<Transform> children = _transform._children;
             for (int i = 0; i < children.Count; i++)
             {
-                T found = children[i]._gameObject.GetComponentInChildren<T>(includeInactive);
+                T found = children[i]._gameObject.FindInChildren<T>(includeInactive, false);
                 if (found != null)
                 {
                     return found;

@@ -50,23 +50,9 @@ namespace UnityEngine
         Collide = 2
     }
 
-    public enum PhysicMaterialCombine
-    {
-        Average = 0,
-        Minimum = 2,
-        Multiply = 1,
-        Maximum = 3
-    }
-
     /// <summary>A named holder: impacts and footsteps pick effects by which material a collider has.</summary>
     public class PhysicMaterial : Object
     {
-        public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
-        public float bounciness;
-        public PhysicMaterialCombine frictionCombine;
-        public PhysicMaterialCombine bounceCombine;
-
         public PhysicMaterial()
         {
         }
@@ -91,12 +77,6 @@ namespace UnityEngine
             set { _enabled = value; }
         }
 
-        public PhysicMaterial material
-        {
-            get { return sharedMaterial; }
-            set { sharedMaterial = value; }
-        }
-
         /// <summary>The Rigidbody on this object or the nearest parent that has one.</summary>
         public Rigidbody attachedRigidbody
         {
@@ -117,11 +97,6 @@ namespace UnityEngine
                 b.SetMinMax(min, max);
                 return b;
             }
-        }
-
-        public Vector3 ClosestPoint(Vector3 position)
-        {
-            return bounds.ClosestPoint(position);
         }
 
         public Vector3 ClosestPointOnBounds(Vector3 position)
@@ -255,7 +230,6 @@ namespace UnityEngine
         public CollisionDetectionMode collisionDetectionMode { get; set; }
         public Vector3 centerOfMass { get; set; }
         public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
-        public float maxAngularVelocity { get; set; } = 7f;
 
         public Vector3 position
         {
@@ -272,11 +246,6 @@ namespace UnityEngine
         public void MovePosition(Vector3 position)
         {
             transform.position = position;
-        }
-
-        public void MoveRotation(Quaternion rot)
-        {
-            transform.rotation = rot;
         }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -345,17 +314,14 @@ namespace UnityEngine
     {
         public float positionSpring;
         public float positionDamper;
-        public float maximumForce;
     }
 
     public class Joint : Component
     {
         public Rigidbody connectedBody;
         public float breakForce = float.PositiveInfinity;
-        public float breakTorque = float.PositiveInfinity;
         public Vector3 anchor;
         public Vector3 connectedAnchor;
-        public Vector3 axis = Vector3.right;
         public bool enableCollision;
         public bool enablePreprocessing = true;
     }
@@ -376,7 +342,6 @@ namespace UnityEngine
     {
         public float spring = 10f;
         public float damper = 0.2f;
-        public float minDistance;
         public float maxDistance;
     }
 
@@ -394,13 +359,11 @@ namespace UnityEngine
         internal Vector3 _normal;
         internal Collider _this;
         internal Collider _other;
-        internal float _separation;
 
         public Vector3 point { get { return _point; } }
         public Vector3 normal { get { return _normal; } }
         public Collider thisCollider { get { return _this; } }
         public Collider otherCollider { get { return _other; } }
-        public float separation { get { return _separation; } }
     }
 
     /// <summary>What a receiver learns about the other side of a collision.</summary>
@@ -442,9 +405,9 @@ namespace UnityEngine
         internal float _distance;
         internal Collider _collider;
 
-        public Vector3 point { get { return _point; } set { _point = value; } }
-        public Vector3 normal { get { return _normal; } set { _normal = value; } }
-        public float distance { get { return _distance; } set { _distance = value; } }
+        public Vector3 point { get { return _point; } }
+        public Vector3 normal { get { return _normal; } }
+        public float distance { get { return _distance; } }
         public Collider collider { get { return _collider; } }
 
         public Rigidbody rigidbody
@@ -471,13 +434,12 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = -1;
+        // Default masks: every layer but Ignore Raycast (2) for casts, every layer for overlaps.
+        private const int DefaultRaycastLayers = ~(1 << 2);
+        private const int AllLayers = -1;
 
         private static Vector3 _gravity = new Vector3(0f, -9.81f, 0f);
         private static bool _autoSimulation = true;
-        private static bool _queriesHitTriggers = true;
 
         public static Vector3 gravity
         {
@@ -491,16 +453,12 @@ namespace UnityEngine
             set { CheckReset(); _autoSimulation = value; }
         }
 
-        public static bool queriesHitTriggers
-        {
-            get { CheckReset(); return _queriesHitTriggers; }
-            set { CheckReset(); _queriesHitTriggers = value; }
-        }
-
         // Two thousandths of a unit: touching boxes (a body resting on a floor) count as overlapping.
         private const float Skin = 0.002f;
         // Ground friction for a body resting on a support (Unity's default friction 0.6).
         private const float RestFriction = 0.6f;
+        // Unity's default Rigidbody.maxAngularVelocity (radians per second).
+        private const float MaxAngularVelocity = 7f;
 
         // One counted collider during a step or query.
         private sealed class Entry
@@ -609,7 +567,6 @@ namespace UnityEngine
             _lastFrame = 0;
             _gravity = new Vector3(0f, -9.81f, 0f);
             _autoSimulation = true;
-            _queriesHitTriggers = true;
         }
 
         // Time.frameCount only goes back when the engine was reset: then forget the old run's state.
@@ -674,13 +631,10 @@ namespace UnityEngine
         }
 
         // Fills _entries with every counted collider that has a box, and _bodies with counted rigidbodies.
-        private static void Gather(bool withBodies)
+        private static void Gather()
         {
             _entryCount = 0;
-            if (withBodies)
-            {
-                _bodies.Clear();
-            }
+            _bodies.Clear();
             foreach (GameObject go in Engine.SceneObjects)
             {
                 if (!Counts(go))
@@ -705,7 +659,7 @@ namespace UnityEngine
                         e.max = max;
                         e.trigger = col.isTrigger;
                     }
-                    else if (withBodies && comp is Rigidbody rb && Object.IsAlive(rb))
+                    else if (comp is Rigidbody rb && Object.IsAlive(rb))
                     {
                         _bodies.Add(rb);
                     }
@@ -748,7 +702,7 @@ namespace UnityEngine
                 return;
             }
             _stepCount++;
-            Gather(true);
+            Gather();
 
             // Colliders grouped: static (no rigidbody) and per body.
             _static.Clear();
@@ -865,9 +819,18 @@ namespace UnityEngine
                 v += _gravity * dt;
             }
             v *= 1f / (1f + Math.Max(0f, rb.drag) * dt);
-            if ((cons & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0f;
-            if ((cons & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0f;
-            if ((cons & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0f;
+            if ((cons & RigidbodyConstraints.FreezePositionX) != 0)
+            {
+                v.x = 0f;
+            }
+            if ((cons & RigidbodyConstraints.FreezePositionY) != 0)
+            {
+                v.y = 0f;
+            }
+            if ((cons & RigidbodyConstraints.FreezePositionZ) != 0)
+            {
+                v.z = 0f;
+            }
 
             Vector3 delta = v * dt;
             Vector3 impact = v;
@@ -910,14 +873,23 @@ namespace UnityEngine
             {
                 w *= Math.Max(0f, 1f - 10f * dt);
             }
-            if ((cons & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
-            if ((cons & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
-            if ((cons & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
-            float wm = w.magnitude;
-            if (wm > rb.maxAngularVelocity && wm > 0f)
+            if ((cons & RigidbodyConstraints.FreezeRotationX) != 0)
             {
-                w *= rb.maxAngularVelocity / wm;
-                wm = rb.maxAngularVelocity;
+                w.x = 0f;
+            }
+            if ((cons & RigidbodyConstraints.FreezeRotationY) != 0)
+            {
+                w.y = 0f;
+            }
+            if ((cons & RigidbodyConstraints.FreezeRotationZ) != 0)
+            {
+                w.z = 0f;
+            }
+            float wm = w.magnitude;
+            if (wm > MaxAngularVelocity)
+            {
+                w *= MaxAngularVelocity / wm;
+                wm = MaxAngularVelocity;
             }
             rb.angularVelocity = w;
             if (wm > 1e-6f)
@@ -1065,22 +1037,47 @@ namespace UnityEngine
             _gone.Clear();
         }
 
-        // Contact point: middle of the boxes' overlap; normal along the axis of least overlap, pointing at a.
+        // Contact point: middle of the boxes' overlap. Normal: along the axis where the shortest push
+        // separates them, pointing at a.
         private static void Contact(PairState ps, Entry a, Entry b)
         {
             Vector3 lo = Vector3.Max(a.min, b.min);
             Vector3 hi = Vector3.Min(a.max, b.max);
             ps.point = (lo + hi) * 0.5f;
-            Vector3 depth = hi - lo;
-            Vector3 ca = (a.min + a.max) * 0.5f;
-            Vector3 cb = (b.min + b.max) * 0.5f;
-            int axis = 0;
-            if (depth.y < depth[axis]) axis = 1;
-            if (depth.z < depth[axis]) axis = 2;
-            Vector3 n = Vector3.zero;
-            float diff = ca[axis] - cb[axis];
-            n[axis] = diff >= 0f ? 1f : -1f;
+            Vector3 up = b.max - a.min;   // push a up (+) by this much
+            Vector3 down = a.max - b.min; // or down (-) by this much
+            float best = float.MaxValue;
+            Vector3 n = Vector3.up;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                float pu = Axis(up, axis);
+                float pd = Axis(down, axis);
+                float p = Math.Min(pu, pd);
+                if (p < best)
+                {
+                    best = p;
+                    n = Vector3.zero;
+                    float sign = pu <= pd ? 1f : -1f;
+                    if (axis == 0)
+                    {
+                        n.x = sign;
+                    }
+                    else if (axis == 1)
+                    {
+                        n.y = sign;
+                    }
+                    else
+                    {
+                        n.z = sign;
+                    }
+                }
+            }
             ps.normalToA = n;
+        }
+
+        private static float Axis(Vector3 v, int axis)
+        {
+            return axis == 0 ? v.x : axis == 1 ? v.y : v.z;
         }
 
         private static readonly List<PairState> _enter = new List<PairState>();
@@ -1159,13 +1156,10 @@ namespace UnityEngine
 
         // ------------------------------------------------------------ queries
 
+        // Queries hit triggers unless told to ignore them (UseGlobal: Unity's default, hit them).
         private static bool TriggerOk(bool isTrigger, QueryTriggerInteraction q)
         {
-            if (!isTrigger)
-            {
-                return true;
-            }
-            return q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && _queriesHitTriggers);
+            return !isTrigger || q != QueryTriggerInteraction.Ignore;
         }
 
         // Every counted collider on the layers in mask with the trigger option; fresh boxes.
