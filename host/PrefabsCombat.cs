@@ -22,7 +22,7 @@ public static partial class Prefabs
         Art(go);
         Add<VRTK_InteractableObject>(go, i => i.isGrabbable = true);
         Add<VRTK_FixedJointGrabAttach>(go);
-        var blade = Add<BladeCreator>(go, b => { b.applyToMeshCollider = false; b.sprite = Sprite("blade"); b.modifications = BladeMods("sword"); b.colorsToIgnore = new Color[0]; });
+        var blade = Add<BladeCreator>(go, b => { b.applyToMeshCollider = false; b.generateOnStart = true; b.sprite = Sprite("blade"); b.modifications = BladeMods("sword"); b.colorsToIgnore = new Color[0]; });
         var handleGo = handle != null ? handle.gameObject : Obj("Handle", go);
         handleGo.transform.SetParent(go.transform, false);
         handleGo.transform.localPosition = Vector3.zero;
@@ -155,6 +155,7 @@ public static partial class Prefabs
             x.deathSounds = new[] { Clip("enemy_death") };
         });
         Add<DropTable>(go, d => d.dropEntries = new[] { Drop(Get("coin"), 1f, 1, 4) });
+        Add<EffectHandler>(go); // fire, poison and zaps from the weapons' upgrades
         init?.Invoke(go, e);
         foreach (var ai in go.GetComponents<AI>())
         {
@@ -257,6 +258,11 @@ public static partial class Prefabs
             Body(sword, true, false);
             var es = Add<EnemySword>(sword, s => { s.swingSound = Clip("swing"); s.damageOnPlayer = 1; });
             e.attackDistance = 1.5f;
+            // A helmet that takes the sword's hits on the head until it breaks.
+            var helmet = Obj("Helmet", g, new Vector3(0, 0.9f, 0), "Enemy");
+            Box(helmet, new Vector3(0.4f, 0.2f, 0.4f)).sharedMaterial = PhysMat("metal");
+            var armor = Add<ArmorPiece>(helmet, a => { a.livingToWatch = e; a.hitCooldown = 0.1f; a.showHitSplashs = true; a.hitImpactType = PhysMat("metal"); });
+            e.armorInfos = new[] { new HumanBase.ArmorInfo { armorPiece = armor, health = 8, probToBeEnabled = 1f } };
             var aim = Obj("AimBone", g, new Vector3(0, 1.2f, 0));
             var ik = Add<RootMotion.FinalIK.AimIK>(g);
             ik.solver.transform = aim.transform;

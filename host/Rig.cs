@@ -95,6 +95,7 @@ public static class Rig
         // The player's sword: parked far away until Inventory.Equip brings it to the weapon hand.
         p.sword = Prefabs.Sword("PlayerSword", null, Vector3.one * 1000f, swordHandle);
         p.sword.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+        Add<SwordEffectHandler>(p.sword, e => e.lightningObject = Prefabs.Get("lightning")); // THUNDER_BLADE zaps
 
         // The player's throwing knife (trigger recalls it to the hand).
         var knifeGo = Obj("ThrowingKnife", (Transform)null, HomeBase.StartPos + new Vector3(0.3f, 0.05f, 0.3f), "PlayerWeapon");
