@@ -262,6 +262,7 @@ public static partial class Prefabs
             var helmet = Obj("Helmet", g, new Vector3(0, 0.9f, 0), "Enemy");
             Box(helmet, new Vector3(0.4f, 0.2f, 0.4f)).sharedMaterial = PhysMat("metal");
             var armor = Add<ArmorPiece>(helmet, a => { a.livingToWatch = e; a.hitCooldown = 0.1f; a.showHitSplashs = true; a.hitImpactType = PhysMat("metal"); });
+            Add<EffectHandler>(helmet); // arrows hit armour through DoEffectHit
             e.armorInfos = new[] { new HumanBase.ArmorInfo { armorPiece = armor, health = 8, probToBeEnabled = 1f } };
             var aim = Obj("AimBone", g, new Vector3(0, 1.2f, 0));
             var ik = Add<RootMotion.FinalIK.AimIK>(g);

@@ -1,6 +1,8 @@
 // Jobs 4-6: melee, bow and throwing knife against enemies spawned from the console.
+using System;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class CombatTests
@@ -60,5 +62,51 @@ public class CombatTests
         host.Run("swing R 0 -0.6 0");
         Assert.Equal(1000 - 12, target.health);
         Assert.Contains(TestHost.Screen(), l => l == "[text] hit_splash(Clone): 12");
+    }
+
+    /// <summary>
+    /// With a target spawned ahead: spawns the bow, grabs it in the left hand, lets the sword go
+    /// from the right, holds the bow toward the target and gets ready to pull.
+    /// </summary>
+    static (Commands host, EnemyBase target) ReadyBow()
+    {
+        var (host, target) = StartWith("enemy_target");
+        foreach (var c in new[] { "move 0 0 -2", "type spawn bow", "wait 0.5", "hand L at bow(Clone)", "press L grip", "press R grip", "release R grip", "hand L 0 0.5 -0.5" })
+        {
+            host.Run(c);
+        }
+        return (host, target);
+    }
+
+    /// <summary>The right hand takes the string, pulls it back by back and lets go.</summary>
+    static void Shoot(Commands host, float back)
+    {
+        host.Run("hand R 0 0.5 -0.55");
+        host.Run("press R trigger");
+        host.Run(FormattableString.Invariant($"swing R 0 0 {-back}"));
+        host.Run("release R trigger");
+        host.Run("wait 0.5");
+    }
+
+    [Fact]
+    public void FullPullReleasedTowardAnEnemyDamagesItByTheArrowDamage()
+    {
+        var (host, target) = ReadyBow();
+        Shoot(host, 0.3f);
+        var bow = Object.FindObjectOfType<BowBase>();
+        Assert.Equal(1000 - bow.arrowDamage, target.health);
+        Assert.Contains(Object.FindObjectsOfType<Arrow>(), a => a.transform.parent == target.transform);
+    }
+
+    [Fact]
+    public void APullUnderAQuarterFiresNothingAndAPartPullDealsItsShare()
+    {
+        var (host, target) = ReadyBow();
+        Shoot(host, 0.02f);
+        Assert.Equal(1000, target.health);
+        Assert.Empty(Object.FindObjectsOfType<Arrow>());
+
+        Shoot(host, 0.15f); // pull 0.35 of 0.45: (int)(3 * 0.35 / 0.45) = 2
+        Assert.Equal(1000 - 2, target.health);
     }
 }
