@@ -118,6 +118,9 @@ public static class Rig
             k.velocityEstimatorRight = p.right.velocity;
         });
         p.player.throwingKnife = p.knife;
+        // As the project's physics layers do: the knife passes through the player's own physics hands.
+        Physics.IgnoreCollision(knifeGo.GetComponent<Collider>(), p.left.hand.GetComponent<Collider>());
+        Physics.IgnoreCollision(knifeGo.GetComponent<Collider>(), p.right.hand.GetComponent<Collider>());
         return p;
     }
 

@@ -109,4 +109,50 @@ public class CombatTests
         Shoot(host, 0.15f); // pull 0.35 of 0.45: (int)(3 * 0.35 / 0.45) = 2
         Assert.Equal(1000 - 2, target.health);
     }
+
+    /// <summary>The trigger on the free left hand brings the knife into it; the hand then rests for the throw.</summary>
+    static void KnifeToHand(Commands host)
+    {
+        foreach (var c in new[] { "hand L 0 0.5 0", "press L trigger", "wait 0.3", "release L trigger", "wait 0.3" })
+        {
+            host.Run(c);
+        }
+    }
+
+    /// <summary>Moves the left hand toward the target (+z) and lets go of the knife.</summary>
+    static void Throw(Commands host, float step = 0.2f)
+    {
+        host.Run(FormattableString.Invariant($"swing L 0 0 {step}"));
+        host.Run(FormattableString.Invariant($"swing L 0 0 {step}"));
+        host.Run("press L grip");
+        host.Run("release L grip");
+    }
+
+    [Fact]
+    public void KnifeThrownAtAnEnemyDamagesItByTheKnifeDamage()
+    {
+        var (host, target) = StartWith("enemy_target");
+        KnifeToHand(host);
+        Throw(host);
+        host.Run("wait 0.4");
+        Assert.Equal(1000 - GameHandler.instance.playerLiving.KnifeDamage, target.health);
+        Assert.Contains(TestHost.Screen(), l => l == "[text] hit_splash(Clone): 3");
+    }
+
+    [Fact]
+    public void ASlowReleaseHidesTheKnifeTheTriggerBringsItBackAndDoubleKnivesThrowTwo()
+    {
+        var (host, target) = StartWith("enemy_target");
+        var knife = GameHandler.instance.playerLiving.throwingKnife;
+        KnifeToHand(host);
+        Throw(host, 0.01f);
+        Assert.False(knife.gameObject.activeSelf);
+
+        KnifeToHand(host);
+        Assert.Same(knife.gameObject, GameObject.Find("LeftController").GetComponent<VRTK.VRTK_InteractGrab>().GetGrabbedObject());
+
+        host.Run("type applyupgrade DOUBLE_KNIVES");
+        Throw(host);
+        Assert.Equal(2, Object.FindObjectsOfType<ItemThrowingKnife>().Count(k => k.GetComponent<Rigidbody>().velocity.z > 2.5f));
+    }
 }
