@@ -192,9 +192,21 @@ public class Commands
                 return;
             }
             c.transform.position = target.transform.position;
+            PlaceHand(c);
             return;
         }
         c.transform.position = new Vector3(F(parts[2]), F(parts[3]), F(parts[4]));
+        PlaceHand(c);
+    }
+
+    /// <summary>The physics hand (HandBase) is placed with its controller, not swept into what is there.</summary>
+    static void PlaceHand(GameObject c)
+    {
+        bool left = c.name.StartsWith("Left");
+        foreach (var h in UnityEngine.Object.FindObjectsOfType<HandBase>().Where(h => h.leftHand == left))
+        {
+            h.controllerPhysics.position = c.transform.position;
+        }
     }
 
     static GameObject Nearest(string name, Vector3 from)

@@ -231,10 +231,11 @@ namespace UnityEngine
         public Vector3 centerOfMass { get; set; }
         public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
 
+        // Setting it teleports: the jump is not counted as velocity (MovePosition's move is).
         public Vector3 position
         {
             get { return transform.position; }
-            set { transform.position = value; }
+            set { transform.position = value; Physics.Teleported(this); }
         }
 
         public Quaternion rotation
@@ -550,6 +551,15 @@ namespace UnityEngine
         private static readonly Grid _staticGrid = new Grid();
         private static readonly Grid _dynamicGrid = new Grid();
         private static readonly List<Entry> _candidates = new List<Entry>();
+
+        internal static void Teleported(Rigidbody rb)
+        {
+            BodyState st;
+            if (_bodyStates.TryGetValue(rb, out st))
+            {
+                st.hasPrev = false;
+            }
+        }
 
         // Forget all pair, ignore and body state (a new engine run).
         internal static void Reset()
