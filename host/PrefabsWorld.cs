@@ -233,7 +233,7 @@ public static partial class Prefabs
         Body(keeper, true, false);
         Box(keeper, new Vector3(0.6f, 1.8f, 0.6f), false, new Vector3(0, 0.9f, 0));
         Art(keeper);
-        Obj("ShopkeeperMarker", keeper, Vector3.zero, "Shopkeeper");
+        Art(Obj("ShopkeeperMarker", keeper, Vector3.zero, "Shopkeeper")); // the tagged model: a bare object would be cleaned up by the generator
         Add<LivingBase>(keeper, l => { l.maxHealth = 30; l.health = 30; l.showHitSplashs = true; l.destroyOnDeath = true; l.hitImpactType = PhysMat("flesh"); });
         Add<Shopkeeper>(keeper, s => s.shopDiscountIncreaseOnDeath = 0.5f);
         Add<DropTable>(keeper, d => d.dropEntries = new[] { Drop(Get("coin"), 1f, 5, 10) });
