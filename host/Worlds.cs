@@ -76,7 +76,7 @@ public static class Worlds
         });
         Add<Vegetater>(go, v => v.vegetationInfos = new[]
         {
-            new Vegetater.VegetateInfo { identifier = "grass", amountPer4Tile = folder == "overgrown" ? 0.5f : 0.15f, ignoreOnTile = "", needsFlag = "", randomness = 0.5f, maxDistFromCenter = new Vector3(1.5f, 0, 1.5f), minDistFromCenter = Vector3.zero, vegetationObjects = new[] { Prefabs.Get("block_grass") } },
+            new Vegetater.VegetateInfo { identifier = "grass", ignoreOnLowGraphics = true, amountPer4Tile = folder == "overgrown" ? 0.5f : 0.15f, ignoreOnTile = "", needsFlag = "", randomness = 0.5f, maxDistFromCenter = new Vector3(1.5f, 0, 1.5f), minDistFromCenter = Vector3.zero, vegetationObjects = new[] { Prefabs.Get("block_grass") } },
         });
         Add<WallDecorator>(go, d =>
         {
