@@ -126,10 +126,18 @@ public class Commands
             t.isOn = !t.isOn;
             return;
         }
-        if (!GUI.HostClick(name))
+        if (GUI.HostClick(name))
         {
-            _out.WriteLine("no button " + name);
+            return;
         }
+        // A UI Button by the text on it (the editor's block, tile and enemy buttons are clones of one template).
+        var labelled = Active().FirstOrDefault(g => g.GetComponent<Button>() != null && g.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name));
+        if (labelled != null)
+        {
+            labelled.GetComponent<Button>().onClick.Invoke();
+            return;
+        }
+        _out.WriteLine("no button " + name);
     }
 
     /// <summary>Picks the option whose text is OPTION (or whose index it is) in the dropdown on the object named name.</summary>
@@ -242,7 +250,7 @@ public class Commands
     /// Whether the player can see g's UI: no ancestor scaled to zero (closed panels, popped-down
     /// bubbles), and near the headset unless it is on a screen canvas (a root named "...ScreenCanvas").
     /// </summary>
-    static bool OnScreen(GameObject g, Vector3? head)
+    static bool OnScreen(GameObject g, Vector3? head, Camera view = null)
     {
         for (var t = g.transform; t != null; t = t.parent)
         {
@@ -255,6 +263,12 @@ public class Commands
         {
             return true;
         }
+        if (view != null)
+        {
+            // The room editor's top-down camera fills the screen: what lies under it shows.
+            var d = g.transform.position - view.transform.position;
+            return d.y < 0 && d.y > -50 && Mathf.Abs(d.x) <= view.orthographicSize * view.aspect && Mathf.Abs(d.z) <= view.orthographicSize;
+        }
         return head == null || Vector3.Distance(head.Value, g.transform.position) <= ScreenDistance;
     }
 
@@ -265,9 +279,11 @@ public class Commands
         string lastRoot = null;
         var cam = GameObject.FindGameObjectWithTag("MainCamera");
         Vector3? head = cam != null ? cam.transform.position : (Vector3?)null;
+        var eye = GameObject.Find("ModderCamera");
+        var view = eye != null ? eye.GetComponent<Camera>() : null;
         foreach (var g in Active())
         {
-            if (!OnScreen(g, head))
+            if (!OnScreen(g, head, view))
             {
                 continue;
             }

@@ -119,7 +119,7 @@ public static class Kit
         return s;
     }
 
-    /// <summary>A named placeholder mesh: a unit quad, so decorators can match it by reference.</summary>
+    /// <summary>A named placeholder mesh: a unit cube standing on y = 0 (so a MeshCollider made from it can be hit from above), matched by reference.</summary>
     public static Mesh Mesh(string name)
     {
         Mesh m;
@@ -129,8 +129,13 @@ public static class Kit
         }
         m = new Mesh();
         m.name = name;
-        m.vertices = new[] { new Vector3(-0.5f, 0, 0), new Vector3(0.5f, 0, 0), new Vector3(0.5f, 1, 0), new Vector3(-0.5f, 1, 0) };
-        m.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+        var v = new Vector3[8];
+        for (int i = 0; i < 8; i++)
+        {
+            v[i] = new Vector3((i & 1) - 0.5f, (i >> 1) & 1, ((i >> 2) & 1) - 0.5f);
+        }
+        m.vertices = v;
+        m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
         _meshes[name] = m;
         return m;
     }

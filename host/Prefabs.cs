@@ -277,7 +277,7 @@ public static partial class Prefabs
     {
         var pot = Item<ItemPotion>(id, name, value, Rarity.UNCOMMON, 15, null, true, new Vector3(0.1f, 0.2f, 0.1f));
         var go = pot.gameObject;
-        Add<MeshCollider>(go, m => m.sharedMesh = Mesh(id));
+        Add<MeshCollider>(go, m => m.sharedMesh = WallMesh(id + "_collider", 1, 1));
         Add<ThrowableBase>(go, l => { l.maxHealth = 1; l.health = 1; });
         Add<CollisionEnhancer>(go);
         var particles = Add<ParticleSystem>(Obj("Particles", go));

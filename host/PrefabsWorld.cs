@@ -121,9 +121,10 @@ public static partial class Prefabs
         Art(doorCube, Mesh("door_cube"));
 
         // The generator's enemy marker: child 0 and 1 are editor-only visuals, removed outside the modder.
-        var esp = P("enemy_spawn_position", "DontOptimizeCombine");
+        // Clickable in the room editor (its collider goes in the game); the marker's top takes the editor's ray.
+        var esp = P("enemy_spawn_position", "ModdingClickable", "Static");
         Box(esp, new Vector3(0.5f, 1f, 0.5f), true, new Vector3(0, 0.5f, 0));
-        Art(Obj("EditorMarker", esp), Mesh("enemy_marker"));
+        Art(Obj("EditorMarker", esp), FlatMesh("enemy_marker", 0.5f, 0.5f, 1f));
         Add<TextMeshPro>(Obj("EditorInfo", esp, new Vector3(0, 1.2f, 0)));
         Add<EnemySpawnPosition>(esp, e => { e.distanceUntilSpawn = 13f; e.amount = 1; e.chanceToSpawn = 1f; });
 
@@ -142,7 +143,7 @@ public static partial class Prefabs
         var plantAct = Activator(plant, "KILLER PLANT");
         var plantExit = Exit(plant, new Vector3(0, 0, -6));
         Body(plant, true, false);
-        Add<MeshCollider>(plant, m => m.sharedMesh = Mesh("killerplant"));
+        Add<MeshCollider>(plant, m => m.sharedMesh = WallMesh("killerplant_collider", 1, 1));
         Art(plant, Mesh("killerplant"));
         Add<Animator>(plant);
         var headGo = Obj("Head", plant, new Vector3(0, 2, 0));

@@ -9,7 +9,7 @@ using UnityEngine;
 public static class Program
 {
     /// <summary>
-    /// `host [modder] [--data DIR]`: builds the home base (or the room editor), then runs the
+    /// `host [modder [--size WxH]] [--data DIR]`: builds the home base (or the room editor), then runs the
     /// commands read from standard input, one a line, until it ends.
     /// </summary>
     public static int Main(string[] args)
@@ -59,6 +59,13 @@ public static class Host
         Engine.Log = s => Console.WriteLine(s);
         Application.dataPath = GameDataFolder();
         Application.persistentDataPath = data;
+        // The editor's start screen picks the new room's size: "--size WxH".
+        int at = Array.IndexOf(args, "--size");
+        if (at >= 0 && at + 1 < args.Length)
+        {
+            var wh = args[at + 1].Split('x');
+            ModdingHandlerRooms.initSize = new Vector2Int(int.Parse(wh[0]), int.Parse(wh[1]));
+        }
         Kit.ClearAssets();
         Prefabs.Build();
         Engine.RegisterScene(HomeBaseScene, "HomeBase", HomeBase.Build);

@@ -215,7 +215,7 @@ public static partial class Prefabs
 
         var noMesh = P("modder_no_meshfilter");
         var marker = Obj("Marker", noMesh);
-        Art(marker, Mesh("modder_marker"));
+        Art(marker, FlatMesh("modder_marker", 1, 1, 0.5f));
         Add<TextMeshPro>(Obj("Label", noMesh));
     }
 

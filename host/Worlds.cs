@@ -160,6 +160,8 @@ public static class Worlds
         {
             list.Add(new BuildingBlock { identifier = id, gameObject = Prefabs.Get("block_" + id), category = cat });
         }
+        // The editor's enemy marker (ModdingHandlerRooms.SaveFile drops "enemy_spawn" extra objects; enemies keep them).
+        list.Add(new BuildingBlock { identifier = "enemy_spawn", gameObject = Prefabs.Get("enemy_spawn_position"), category = BuildingBlockCategory.MOBS });
         return list.ToArray();
     }
 }

@@ -976,7 +976,7 @@ public class ModdingHandlerRooms : MonoBehaviour
                     if (_obj.layer == LayerMask.NameToLayer("Ground") || _obj.layer == LayerMask.NameToLayer("Static"))
                     {
                         //will reset when the player enters placing mode
-                        _obj.layer = LayerMask.GetMask("IgnoreRaycast");
+                        _obj.layer = LayerMask.NameToLayer("IgnoreRaycast");
                     }
 
                     _obj.transform.position = hit.point + objMouseOffset;

@@ -1443,6 +1443,12 @@ namespace UnityEngine
                 object c;
                 return map.TryGetValue(o, out c) ? c : o;
             }
+            // A listener on an object inside the cloned hierarchy calls the clone (as a persistent listener).
+            object target;
+            if (v is Delegate del && del.Target is Object to && map.TryGetValue(to, out target))
+            {
+                return Delegate.CreateDelegate(del.GetType(), target, del.Method);
+            }
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || depth > 10)
             {

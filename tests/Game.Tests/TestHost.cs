@@ -20,15 +20,22 @@ public static class TestHost
     }
 
     /// <summary>A fresh start of the host (as `dotnet run --project host [-- modder]`) on dataFolder.</summary>
-    public static Commands Start(string dataFolder, bool modder = false)
+    public static Commands Start(string dataFolder, bool modder = false, params string[] more)
     {
         var args = new List<string> { "--data", dataFolder };
         if (modder)
         {
             args.Add("modder");
         }
+        args.AddRange(more);
         Host.Start(args.ToArray());
         return new Commands(TextWriter.Null);
+    }
+
+    /// <summary>The next line standard input gives (the file dialog stand-in reads its path from it).</summary>
+    public static void Answer(string line)
+    {
+        Console.SetIn(new StringReader(line + "\n"));
     }
 
     /// <summary>The IMGUI lines of the last frame and the active UI texts and images, as `show` prints them.</summary>

@@ -1,0 +1,52 @@
+// Job 15: the room editor. A room edited, saved and opened again keeps its tiles, extra objects and enemies.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EditorTests
+{
+    [Fact]
+    public void RoomEditedSavedAndOpenedAgainKeepsTilesExtraObjectsAndEnemies()
+    {
+        var data = TestHost.NewDataFolder();
+        var file = Path.Combine(data, "edited.room");
+        var host = TestHost.Start(data, true, "--size", "3x2");
+        host.Run("wait 2");
+        // The camera looks straight down at the origin, 45 pixels a unit: tile (1,0) is at 1140,540.
+        foreach (var c in new[]
+        {
+            "mouse 1140 540", "mouseclick 0", "key R", "choose GroundType wood", "click IsDoor", "click pillar", "choose RoomType default",
+            "click ExtraObjectsMode", "choose Category PROPS", "click spikes", "mouse 1140 720", "wait 0.1", "mouseclick 0",
+            "choose Category MOBS", "click enemy_spawn", "mouse 1320 540", "wait 0.1", "mouseclick 0", "mouseclick 1", "click walker",
+        })
+        {
+            host.Run(c);
+        }
+        TestHost.Answer(file);
+        host.Run("click Save");
+        Assert.Contains("\"possibleEnemies\":[\"walker\"]", File.ReadAllText(file));
+
+        host = TestHost.Start(data, true);
+        host.Run("wait 2");
+        TestHost.Answer(file);
+        host.Run("click Open");
+        host.Run("wait 1");
+
+        var room = ModdingHandlerRooms.instance.currentWorldGenerator.roomCreator.roomFile;
+        Assert.Equal("default", room.type);
+        Assert.Equal(6, room.tiles.Length);
+        var tile = room.GetTileAt(1, 0);
+        Assert.Equal(("wood", 90, true), (tile.ground, tile.rot, tile.isDoor));
+        Assert.Equal(new[] { "ground", "pillar" }, tile.possibleTiles);
+        var extra = Object.FindObjectsOfType<ExtraObject>().Single();
+        Assert.Equal(("spikes", new Vector3(4, 0, 4)), (extra.extraObjects.identifier, extra.transform.position));
+        var enemy = ModdingHandlerRooms.instance.enemyInfos.Single();
+        Assert.Equal(new Vector3(8, 0, 0), enemy.Key.transform.position);
+        Assert.Equal(new[] { "walker" }, enemy.Value.possibleEnemies);
+        var screen = TestHost.Screen();
+        Assert.Contains("[text] Name: spikes", screen);
+        Assert.Contains("[text] EditorInfo: walker", screen);
+        Assert.Contains("[dropdown] RoomType: default (start, boss1, boss2, default, shop, challenge, unlock, secret, corridor_var_uniform, corridor_var_directional)", screen);
+    }
+}
