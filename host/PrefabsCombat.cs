@@ -17,6 +17,7 @@ public static partial class Prefabs
         var go = parent == null && Engine.PrefabMode ? P(name, "PlayerWeapon", null, spawnable) : Obj(name, parent, pos, "PlayerWeapon");
         go.transform.position = pos;
         Body(go);
+        Add<Velocity>(go); // what grass and knockback read from the weapon
         Add<CapsuleCollider>(go, c => { c.radius = 0.04f; c.height = 1f; c.direction = 2; c.isTrigger = true; });
         Box(go, new Vector3(0.05f, 0.05f, 1f), false, new Vector3(0, 0, 0.5f)).sharedMaterial = PhysMat("metal");
         Art(go);

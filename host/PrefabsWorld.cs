@@ -96,7 +96,7 @@ public static partial class Prefabs
             Add<MaterialOnGenerationChange>(go);
             if (g == "water")
             {
-                Add<Water>(go);
+                Add<Water>(go, w => { w.waterSpeedX = 0.5f; w.waterSpeedY = 0.3f; });
             }
         }
         foreach (var c in new[] { "stone", "wood" })
@@ -311,15 +311,18 @@ public static partial class Prefabs
 
         // ---- world objects ----
         var door = B("door", "DontOptimizeCombine", "Static");
-        var doorLeaf = Obj("DoorLeaf", door);
-        Art(doorLeaf);
         var doorAct = Add<DoorPropRoomActivator>(Obj("Activator", door), a => a.openSound = Clip("door_open"));
+        // The leaf is the activator's child 0, the part it swings.
+        var doorLeaf = Obj("DoorLeaf", doorAct.gameObject);
+        Art(doorLeaf);
         Box(doorAct.gameObject, new Vector3(2, 3, 2), true, new Vector3(0, 1.5f, 0));
         var doorClosed = Box(door, new Vector3(4, 3, 0.25f), false, new Vector3(0, 1.5f, 0));
+        doorClosed.enabled = false; // the door stands open (DoorIngameObj.OpenDoor's state)
         var doorMf = Art(door, Mesh("door_open"));
         Add<DoorIngameObj>(door, d => { d.closedMesh = Mesh("door_closed"); d.openedMesh = Mesh("door_open"); d.doorObj = doorLeaf; d.doorActivator = doorAct; d.closedCollider = doorClosed; d.meshFilter = doorMf; d.setActiveOnClose = new GameObject[0]; });
 
-        var prison = B("prison_door", "DontOptimizeCombine");
+        // The door hangs under its frame (the block), which is where its hinge pivots.
+        var prison = Obj("Door", B("prison_door", "DontOptimizeCombine"));
         var prisonLockGo = Obj("Lock", prison, new Vector3(0.5f, 1, 0));
         Body(prisonLockGo, true, false);
         Box(prisonLockGo, new Vector3(0.15f, 0.15f, 0.1f));
@@ -349,7 +352,7 @@ public static partial class Prefabs
 
         var turret = Prop("turret", new Vector3(0.6f, 1, 0.6f));
         Body(turret, true, false);
-        Add<Turret>(turret, t => { t.spawnPoses = new[] { Obj("ShootPos", turret, new Vector3(0, 0.8f, 0.5f)) }; t.shootIntervallInSecs = 3f; t.shootBullet = Get("projectile"); t.bulletSpeed = 3f; });
+        Add<Turret>(turret, t => { t.spawnPoses = new[] { Vector3.forward, Vector3.right, Vector3.back, Vector3.left }.Select((d, i) => Obj("ShootPos" + i, turret, new Vector3(0, 0.5f, 0) + d * 0.5f)).ToArray(); t.shootIntervallInSecs = 3f; t.shootBullet = Get("projectile"); t.bulletSpeed = 3f; });
 
         var icicle = B("icicle", "DontOptimizeCombine");
         Body(icicle, true, false);
@@ -358,25 +361,49 @@ public static partial class Prefabs
         Add<Icicle>(icicle);
 
         var shooting = Prop("shooting_trap", new Vector3(0.5f, 0.5f, 0.5f));
-        Box(shooting, new Vector3(1, 2, 8), true, new Vector3(0, 1, 4));
-        Add<ShootingTrap>(shooting, s => { s.shootInterval = 2f; s.shootSpeed = 3f; s.bulletToShoot = Get("projectile"); });
+        // Its nozzle, 1 up, shoots along its right at the player in the trigger there.
+        var nozzle = Obj("Nozzle", shooting, new Vector3(0, 1, 0));
+        Box(nozzle, new Vector3(8, 2, 1), true, new Vector3(4, 0, 0));
+        Add<ShootingTrap>(nozzle, s => { s.shootInterval = 2f; s.shootSpeed = 3f; s.bulletToShoot = Get("projectile"); });
 
+        // A plate that kills (opens) the gate 2 units ahead of it.
         var plate = B("pressure_plate", "DontOptimizeCombine");
-        Box(plate, new Vector3(1, 0.2f, 1), true, new Vector3(0, 0.1f, 0));
-        Art(plate, Mesh("pressure_plate"));
+        var gate = Obj("Gate", plate, new Vector3(0, 0, 2));
+        Box(gate, new Vector3(2, 3, 0.3f), false, new Vector3(0, 1.5f, 0));
+        Art(gate, Mesh("gate"));
+        var gateLiving = Add<LivingBase>(gate, l => { l.maxHealth = 1; l.health = 1; l.invincible = true; l.destroyOnDeath = true; });
         var plateKill = Obj("ReceiverKill", plate);
-        var recvKill = Add<ButtonReceiverKill>(plateKill, r => { r.timeToKill = 0.5f; r.livingBases = new LivingBase[0]; });
-        Add<ButtonActivator>(plate, b => { b.pressOnce = false; b.receivers = new ButtonReceiver[] { recvKill }; });
+        Plate(plate, Add<ButtonReceiverKill>(plateKill, r => { r.timeToKill = 0.5f; r.livingBases = new[] { gateLiving }; }));
         Add<ButtonReceiverKill>(B("receiver_kill", "DontOptimizeCombine"), r => { r.timeToKill = 0.5f; r.livingBases = new LivingBase[0]; });
-        Add<ButtonReceiverSpikes>(B("receiver_spikes", "DontOptimizeCombine"), r => r.spikes = new Spikes[0]);
-        Add<ButtonReceiverShootTrap>(B("receiver_shoot", "DontOptimizeCombine"), r => r.traps = new FireShootingTrap[0]);
+        // A plate that turns off the spikes 2 units ahead for good.
+        var recvSpikes = B("receiver_spikes", "DontOptimizeCombine");
+        var rsSpikes = Obj("Spikes", recvSpikes, new Vector3(0, 0, 2));
+        var rsDmg = Obj("SpikeDamage", rsSpikes);
+        var rsCol = Box(rsDmg, new Vector3(3, 0.5f, 3), true, new Vector3(0, 0.25f, 0));
+        Add<DamageArea>(rsDmg, d => d.damage = 1);
+        Art(rsDmg, Mesh("spikes"));
+        var rsS = Add<Spikes>(rsSpikes, s => { s.dmgCollider = rsCol; s.soundSpikesUp = Clip("spikes_up"); s.soundSpikesDown = Clip("spikes_down"); });
+        Plate(recvSpikes, Add<ButtonReceiverSpikes>(recvSpikes, r => r.spikes = new[] { rsS }));
+        // A plate that makes the fire trap beside it shoot while pressed.
+        var recvShoot = B("receiver_shoot", "DontOptimizeCombine");
+        var rfTrap = Obj("FireTrap", recvShoot, new Vector3(1, 0, 0));
+        Add<AudioSource>(rfTrap);
+        var rfDmg = Obj("FireDamage", rfTrap);
+        var rfCol = Box(rfDmg, new Vector3(0.5f, 0.5f, 3f), true, new Vector3(0, 0.5f, 1.5f));
+        Add<DamageArea>(rfDmg, d => { d.damage = 1; d.attacktype = ATTACKTYPE.FIRE; });
+        var rfT = Add<FireShootingTrap>(rfTrap, f => { f.continuousShoot = true; f.particles = Add<ParticleSystem>(Obj("Particles", rfTrap)); f.damageCollider = rfCol; f.lights = new GameObject[0]; });
+        Plate(recvShoot, Add<ButtonReceiverShootTrap>(recvShoot, r => r.traps = new[] { rfT }));
 
-        var breakWall = B("break_wall", "DestroyProp", "Static");
+        // The wall under its block, beside the secret its death opens (no RoomBounds volumes here).
+        var breakBlock = B("break_wall");
+        var breakWall = Obj("Wall", breakBlock, Vector3.zero, "DestroyProp", "Static");
         Body(breakWall, true, false);
         Box(breakWall, new Vector3(4, 3, 0.5f), false, new Vector3(0, 1.5f, 0)).sharedMaterial = PhysMat("stone");
         Art(breakWall, Mesh("break_wall"));
         Add<LivingBase>(breakWall, l => { l.maxHealth = 15; l.health = 15; l.destroyOnDeath = true; l.hitImpactType = PhysMat("stone"); });
-        Add<BreakWall>(breakWall);
+        var secretBehind = Obj("SecretRoom", breakBlock, new Vector3(0, 0, 2));
+        secretBehind.SetActive(false);
+        Add<BreakWall>(breakWall, b => b.roomToActivate = secretBehind);
 
         var barricade = B("wood_barricade", "DestroyProp");
         Body(barricade, true, false);
@@ -384,13 +411,12 @@ public static partial class Prefabs
         Art(barricade, Mesh("wood_barricade"));
         Add<WoodBarricade>(barricade, l => { l.maxHealth = 10; l.health = 10; l.destroyOnDeath = true; l.hitImpactType = PhysMat("wood"); });
 
-        var chand = B("chandelier", "DungeonTorch");
-        var chain = Obj("Chain", chand, new Vector3(0, 3, 0));
-        var chainRb = Body(chain, true, false);
-        Body(chand, true, false);
-        Box(chand, new Vector3(1, 0.3f, 1), false, new Vector3(0, 2.5f, 0));
+        // It hangs 2.5 up. Joints are plain here: its own body is what the chain held, let go on its death.
+        var chand = Obj("Chandelier", B("chandelier", "DungeonTorch"), new Vector3(0, 2.5f, 0));
+        var chandRb = Body(chand, true, true);
+        Box(chand, new Vector3(1, 0.3f, 1), false, Vector3.zero);
         Art(chand, Mesh("chandelier"));
-        Add<Chandelier>(chand, c => { c.maxHealth = 3; c.health = 3; c.destroyOnDeath = false; c.topChain = chainRb; c.onGroundCollisionParticles = Get("effect_destroy"); c.chandelierLight = Add<Light>(Obj("Light", chand)); c.candleParticles = Add<ParticleSystem>(Obj("Candles", chand)); });
+        Add<Chandelier>(chand, c => { c.maxHealth = 3; c.health = 3; c.destroyOnDeath = false; c.topChain = chandRb; c.onGroundCollisionParticles = Get("effect_destroy"); c.chandelierLight = Add<Light>(Obj("Light", chand)); c.candleParticles = Add<ParticleSystem>(Obj("Candles", chand)); });
 
         var moving = Prop("moving_wall", new Vector3(4, 3, 0.5f));
         Box(moving, new Vector3(4, 3, 2), true, new Vector3(0, 1.5f, 0));
@@ -406,15 +432,20 @@ public static partial class Prefabs
         var water = B("water", "DontOptimizeCombine");
         Add<MeshRenderer>(water);
         Add<MeshFilter>(water, m => m.sharedMesh = FlatMesh("water", 4, 4, 0.1f));
-        Add<Water>(water);
+        Add<Water>(water, w => { w.waterSpeedX = 0.5f; w.waterSpeedY = 0.3f; });
 
         var voidClearer = B("void_clearer", "DontOptimizeCombine");
         Box(voidClearer, new Vector3(200, 2, 200), true, new Vector3(0, -8, 0));
         Add<VoidClearer>(voidClearer);
 
+        // Pushes the player away along its forward while its totem lives.
         var push = B("push_back", "DontOptimizeCombine");
         Box(push, new Vector3(2, 2, 2), true, new Vector3(0, 1, 0));
-        Add<PushBackPlayer>(push, p => p.pushbackFactor = 0.25f);
+        var totem = Obj("Totem", push, new Vector3(0, 0, -1.5f));
+        Box(totem, new Vector3(0.5f, 1.5f, 0.5f), false, new Vector3(0, 0.75f, 0));
+        Art(totem, Mesh("totem"));
+        var totemLiving = Add<LivingBase>(totem, l => { l.maxHealth = 5; l.health = 5; l.destroyOnDeath = true; l.hitImpactType = PhysMat("stone"); });
+        Add<PushBackPlayer>(push, p => { p.pushbackFactor = 0.25f; p.objToWatch = totemLiving; });
 
         var torch = B("torch", "DungeonTorch");
         Art(torch, Mesh("torch"));
@@ -445,6 +476,15 @@ public static partial class Prefabs
     }
 
     /// <summary>A chest (LivingBase) that opens when its lock dies; a locked one needs a key.</summary>
+    /// <summary>A pressure plate under parent: the player (or a bullet or enemy) on it presses it and it notifies receivers.</summary>
+    static void Plate(GameObject parent, params ButtonReceiver[] receivers)
+    {
+        var plate = Obj("Plate", parent);
+        Box(plate, new Vector3(1, 0.2f, 1), true, new Vector3(0, 0.1f, 0));
+        Art(plate, Mesh("pressure_plate"));
+        Add<ButtonActivator>(plate, b => b.receivers = receivers);
+    }
+
     static GameObject ChestBlock(string id, bool locked)
     {
         var chest = B(id, "DontOptimizeCombine");

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The start item shows only on the base floor while the start-item setting is on.
+/// The start item shows only on the first floor while the start-item setting is on.
 /// </summary>
 public class StartRoomItemSpawn : MonoBehaviour
 {
@@ -9,6 +9,6 @@ public class StartRoomItemSpawn : MonoBehaviour
 
     void Start()
     {
-        objToWatch.SetActive(GameHandler.instance.currentFloor == CURRENT_FLOOR.BASE_FLOOR && ProgressHandler.START_ITEM_IN_STARTROOM);
+        objToWatch.SetActive(GameHandler.instance.currentFloor == CURRENT_FLOOR.OVERGROWN_DUNGEON_I && ProgressHandler.START_ITEM_IN_STARTROOM);
     }
 }

@@ -21,6 +21,7 @@ public class WoodBarricade : LivingBase
         if(dmg > 0)
         {
             _broken = true;
+            health = 0;
         }
     }
 }
