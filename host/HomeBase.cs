@@ -296,6 +296,7 @@ public static class HomeBase
         var root = Obj("DungeonMap", (Transform)null, DungeonMapPos);
         Ground(root, "DungeonMapFloor", Vector3.zero, new Vector3(8, 1, 8));
         var canvas = Canvas("DungeonMapCanvas", root, new Vector3(0, 1.6f, 1.5f));
+        canvas.transform.localScale = Vector3.one * 0.01f; // a world-space canvas: 100 UI units a metre
         var floors = new[]
         {
             (CURRENT_FLOOR.OVERGROWN_DUNGEON_I, "OVERGROWN DUNGEON I"), (CURRENT_FLOOR.OVERGROWN_DUNGEON_II, "OVERGROWN DUNGEON II"),

@@ -14,6 +14,7 @@ public class DungeonTests
         host.Run("move 0 0 8");
         host.Run("wait 3");
         host.Run("press R trigger");
+        host.Run("release R trigger");
         host.Run("wait 4");
         return host;
     }
@@ -48,13 +49,11 @@ public class DungeonTests
         var gh = GameHandler.instance;
         Assert.Same(gh.worldGenOvergrown, gh.currentWorldGenerator);
         var world = gh.currentWorldGenerator.GetWorld();
-        var types = new List<(RoomCreator.RoomFile.TileInRoom, RoomCreator.RoomFile)>();
-        foreach (var cell in world)
-            types.Add(cell);
-        var rooms = types.Where(c => c.Item2 != null).Select(c => c.Item2.type).Distinct().ToList();
+        var cells = world.Cast<(RoomCreator.RoomFile.TileInRoom t, RoomCreator.RoomFile r)>().ToList();
+        var rooms = cells.Where(c => c.r != null).Select(c => c.r.type).Distinct().ToList();
         Assert.Contains("start", rooms);
         Assert.Contains("boss1", rooms);
-        Assert.Contains(types, c => c.Item2 == null && c.Item1.tileId.StartsWith("corridor"));
+        Assert.Contains(cells, c => c.r == null && c.t.tileId.StartsWith("corridor"));
         var reached = RoomsReachedFromStart(world);
         Assert.Contains("boss1", reached);
         Assert.Empty(rooms.Except(reached).Except(new[] { "secret" }));
@@ -64,5 +63,80 @@ public class DungeonTests
         Assert.NotEmpty(Object.FindObjectsOfType<EnemySpawnPosition>());
         Assert.Contains(Engine.SceneObjects, g => g.name.StartsWith("block_grass"));
         Assert.NotNull(gh.minimap._finalTex);
+    }
+
+    [Fact]
+    public void ClearingFloorOnesWavesAndEnteringTheExitUnlocksItsItemAndGeneratesFloorTwo()
+    {
+        var host = EnterDungeon();
+        var gh = GameHandler.instance;
+        foreach (var c in new[] { "player sworddamage 999", "player invincible true", "debug teleportboss" })
+        {
+            host.Run("key C");
+            host.Run("type " + c);
+        }
+        host.Run("key C");
+        host.Run("wait 2");
+        Assert.True(BossDoor.CLOSED_FOREVER);
+
+        // Sword the waves' enemies until the floor's exit opens.
+        var exit = gh.currentWorldGenerator.GetComponentInChildren<FloorCompleteHandler>();
+        for (int i = 0; i < 60 && !exit.openPart.activeSelf; i++)
+        {
+            foreach (var e in Object.FindObjectsOfType<EnemyBase>().Select(e => e.name).Distinct().ToList())
+            {
+                host.Run("hand R at " + e);
+                host.Run("swing R 0 0 0.5");
+                host.Run("swing R 0 0 -0.5");
+            }
+            host.Run("wait 0.5");
+        }
+        Assert.True(exit.openPart.activeSelf);
+
+        var p = exit.openPart.transform.position;
+        host.Run($"move {p.x} {p.y} {p.z}");
+        host.Run("wait 3");
+        Assert.Equal(1, PlayerPrefs.GetInt("unlocked_CAFFEINE_PILLS", 0));
+        Assert.Equal(CURRENT_FLOOR.OVERGROWN_DUNGEON_II, gh.currentFloor);
+        host.Run("press R trigger");
+        host.Run("wait 4");
+        Assert.Contains(gh.worldGenOvergrown.GetWorld().Cast<(RoomCreator.RoomFile.TileInRoom, RoomCreator.RoomFile r)>(), c => c.r != null && c.r.type == "boss2");
+        Assert.True(Vector3.Distance(GameObject.Find("spawn_entrance_dungeon").transform.position, gh.cameraRig.position) < 0.5f);
+    }
+
+    [Fact]
+    public void MinimapRevealsAroundThePlayerAfterAMoveAndEverythingAfterVision()
+    {
+        var host = EnterDungeon();
+        var w = GameHandler.instance.currentWorldGenerator.GetWorld();
+        bool Solid(int x, int z) => w[x, z].Item1.tileId != "empty" && w[x, z].Item1.tileId != "blocked";
+        char Shown(List<string> map, int x, int z)
+        {
+            var line = map[w.GetLength(1) - 1 - z];
+            return x < line.Length ? line[x] : ' ';
+        }
+        var before = Commands.MapText();
+
+        // A corridor cell far from the start room, not shown yet; after the move it and its neighbours are.
+        var p = GameHandler.instance.cameraRig.position;
+        var cell = Enumerable.Range(0, w.GetLength(0)).SelectMany(x => Enumerable.Range(0, w.GetLength(1)).Select(z => (x, z)))
+            .First(c => w[c.x, c.z].Item2 == null && Solid(c.x, c.z) && Vector2.Distance(new Vector2(c.x * 4, c.z * 4), new Vector2(p.x, p.z)) > 20);
+        Assert.Equal(' ', Shown(before, cell.x, cell.z));
+        host.Run($"move {cell.x * 4} 0 {cell.z * 4}");
+        host.Run("wait 2");
+        var after = Commands.MapText();
+        Assert.Equal('@', Shown(after, cell.x, cell.z));
+        foreach (var (x, z) in new[] { (cell.x + 1, cell.z), (cell.x - 1, cell.z), (cell.x, cell.z + 1), (cell.x, cell.z - 1) })
+            Assert.True(!Solid(x, z) || Shown(after, x, z) != ' ', $"cell {x},{z} not revealed");
+        Assert.True(after.Sum(l => l.Count(ch => ch != ' ')) > before.Sum(l => l.Count(ch => ch != ' ')));
+
+        host.Run("key C");
+        host.Run("type applyupgrade VISION");
+        host.Run("key C");
+        host.Run("wait 2");
+        var all = Commands.MapText();
+        for (int x = 0; x < w.GetLength(0); x++)
+            for (int z = 0; z < w.GetLength(1); z++)
+                Assert.True(!Solid(x, z) || Shown(all, x, z) != ' ', $"cell {x},{z} not shown after VISION");
     }
 }
