@@ -76,7 +76,7 @@ public static class Worlds
         });
         Add<Vegetater>(go, v => v.vegetationInfos = new[]
         {
-            new Vegetater.VegetateInfo { identifier = "grass", amountPer4Tile = folder == "overgrown" ? 0.5f : 0.15f, ignoreOnTile = "", needsFlag = "", randomness = 0.5f, maxDistFromCenter = new Vector3(1.5f, 0, 1.5f), minDistFromCenter = Vector3.zero, vegetationObjects = new[] { Prefabs.Get("block_grass") } },
+            new Vegetater.VegetateInfo { identifier = "grass", ignoreOnLowGraphics = true, amountPer4Tile = folder == "overgrown" ? 0.5f : 0.15f, ignoreOnTile = "", needsFlag = "", randomness = 0.5f, maxDistFromCenter = new Vector3(1.5f, 0, 1.5f), minDistFromCenter = Vector3.zero, vegetationObjects = new[] { Prefabs.Get("block_grass") } },
         });
         Add<WallDecorator>(go, d =>
         {
@@ -160,6 +160,8 @@ public static class Worlds
         {
             list.Add(new BuildingBlock { identifier = id, gameObject = Prefabs.Get("block_" + id), category = cat });
         }
+        // The editor's enemy marker (ModdingHandlerRooms.SaveFile drops "enemy_spawn" extra objects; enemies keep them).
+        list.Add(new BuildingBlock { identifier = "enemy_spawn", gameObject = Prefabs.Get("enemy_spawn_position"), category = BuildingBlockCategory.MOBS });
         return list.ToArray();
     }
 }
