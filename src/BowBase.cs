@@ -112,7 +112,7 @@ public class BowBase : WeaponBase
         {
             // Speed scales with the pull; pullback 0.45 and arrowVelocity 40 give 18 units per
             // second.
-            spawnedArrow.GetComponent<Rigidbody>().velocity = _direction * arrowPullback.currentPullback * arrowVelocity;
+            spawnedArrow.GetComponent<Rigidbody>().velocity = _direction.normalized * arrowPullback.currentPullback * arrowVelocity;
             Arrow arrow = spawnedArrow.GetComponent<Arrow>();
             arrow.shot = true;
             // Damage is the pull fraction of arrowDamage truncated to int; arrowDamage 10 at
