@@ -233,7 +233,7 @@ public static partial class Prefabs
         Body(keeper, true, false);
         Box(keeper, new Vector3(0.6f, 1.8f, 0.6f), false, new Vector3(0, 0.9f, 0));
         Art(keeper);
-        Obj("ShopkeeperMarker", keeper, Vector3.zero, "Shopkeeper");
+        Art(Obj("ShopkeeperMarker", keeper, Vector3.zero, "Shopkeeper")); // the model: not an empty object, which the clean-up removes
         Add<LivingBase>(keeper, l => { l.maxHealth = 30; l.health = 30; l.showHitSplashs = true; l.destroyOnDeath = true; l.hitImpactType = PhysMat("flesh"); });
         Add<Shopkeeper>(keeper, s => s.shopDiscountIncreaseOnDeath = 0.5f);
         Add<DropTable>(keeper, d => d.dropEntries = new[] { Drop(Get("coin"), 1f, 5, 10) });
@@ -242,8 +242,11 @@ public static partial class Prefabs
         var price = Add<TextMesh>(Obj("Price", stand, new Vector3(0, 1.3f, 0)));
         var standTable = Add<DropTables>(stand, d => d.entries = DropTableEntries());
         Add<BuyItem>(stand, b => { b.dropTable = standTable; b.priceOfItem = price; b.buySound = Clip("buy"); b.useShopDiscount = true; });
-        var black = B("blackmarket", "DontOptimizeCombine");
+        var black = B("blackmarket", "Enemy");
         Art(black);
+        Body(black, true, false);
+        Box(black, new Vector3(0.6f, 1.8f, 0.6f), false, new Vector3(0, 0.9f, 0));
+        Add<LivingBase>(black, l => { l.maxHealth = 30; l.health = 30; l.showHitSplashs = true; l.destroyOnDeath = true; l.hitImpactType = PhysMat("flesh"); });
         var blackStand = Obj("Stand", black, new Vector3(1, 0, 0));
         var blackPrice = Add<TextMesh>(Obj("Price", blackStand, new Vector3(0, 1.3f, 0)));
         var blackTable = Add<DropTables>(blackStand, d => d.entries = DropTableEntries());

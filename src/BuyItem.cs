@@ -90,7 +90,7 @@ public class BuyItem : MonoBehaviour
         if(other.tag == "InventoryToucher") {
             // Only hands with enough cash get the trigger listener. The previous hand is
             // unsubscribed first, so only one listener is active at a time.
-            float shopPrice = useShopDiscount ? _spawnedItem.UnmodifiedPriceInShop : _spawnedItem.PriceInShop / GameHandler.instance.playerLiving.shopPriceMultiplier;
+            float shopPrice = useShopDiscount ? _spawnedItem.PriceInShop : _spawnedItem.PriceInShop / GameHandler.instance.playerLiving.shopPriceMultiplier;
             if (GameHandler.instance.playerLiving.currentCash >= shopPrice)
             {
                 if (_controllerEvents) {

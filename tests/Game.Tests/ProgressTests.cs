@@ -1,0 +1,58 @@
+// Job 11: the shop; job 12: persistent progress.
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using VRTK;
+using Xunit;
+
+public class ProgressTests
+{
+    static void Console(Commands host, string command)
+    {
+        host.Run("key C");
+        host.Run("type " + command);
+        host.Run("key C");
+    }
+
+    /// <summary>Puts the left hand inside the stand's box, beside its item.</summary>
+    static void TouchStand(Commands host, GameObject stand)
+    {
+        var p = stand.transform.position;
+        host.Run(string.Format(CultureInfo.InvariantCulture, "hand L {0} 1.1 {1}", p.x + 0.25f, p.z + 0.2f));
+        host.Run("wait 0.1");
+    }
+
+    [Fact]
+    public void BuyingFromAStandTakesThePriceFromCashAndFreesTheItem()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        foreach (var l in new[] { "wait 1", "move 0 0 8", "wait 3", "press R trigger", "wait 0.1", "release R trigger", "wait 8" })
+        {
+            host.Run(l);
+        }
+        Console(host, "debug teleportshop");
+        Console(host, "player cash 100");
+        host.Run("wait 0.5");
+
+        // The generated shop room's stands hold frozen items with their price.
+        var player = GameHandler.instance.playerLiving;
+        var stand = Engine.SceneObjects.Where(g => g.activeInHierarchy && g.name == "shop_stand")
+            .OrderBy(g => Vector3.Distance(g.transform.position, player.transform.position)).First();
+        var item = stand.GetComponentInChildren<ItemBase>();
+        Assert.True(item.currentlyInShop);
+        Assert.False(item.GetComponent<VRTK_InteractableObject>().isGrabbable);
+        int price = item.PriceInShop;
+        Assert.True(price > 0);
+
+        TouchStand(host, stand);
+        host.Run("press L trigger");
+        host.Run("release L trigger");
+
+        Assert.Equal(100 - price, player.currentCash);
+        Assert.Equal(price, GameHandler.instance.unlockHandler.CashSpendInShop);
+        Assert.False(item.currentlyInShop);
+        Assert.Null(item.transform.parent);
+        Assert.True(item.GetComponent<VRTK_InteractableObject>().isGrabbable);
+        Assert.Equal(RigidbodyConstraints.None, item.GetComponent<Rigidbody>().constraints);
+    }
+}
