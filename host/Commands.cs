@@ -63,6 +63,9 @@ public class Commands
                 case "choose":
                     Choose(parts[1], string.Join(" ", parts.Skip(2)));
                     break;
+                case "point":
+                    Point(parts[1], parts.Length > 2 ? int.Parse(parts[2]) : 0);
+                    break;
                 case "mouse":
                     Input.HostMouse(F(parts[1]), F(parts[2]));
                     break;
@@ -149,6 +152,29 @@ public class Commands
             return;
         }
         d.value = i;
+    }
+
+    UnlockCompendiumPickupImage _pointed;
+
+    /// <summary>
+    /// `point NAME [N]`: an open UI pointer (a VRTK_UIPointer enabled) moves onto the N-th active
+    /// object named NAME; as its prefab's event trigger, it calls PointerExit on the last one and
+    /// PointerEnter on this one.
+    /// </summary>
+    void Point(string name, int n)
+    {
+        var target = Active().Where(g => g.name == name).Select(g => g.GetComponent<UnlockCompendiumPickupImage>()).Where(p => p != null).ElementAtOrDefault(n);
+        if (target == null || !Active().Any(g => g.GetComponent<VRTK_UIPointer>() != null && g.GetComponent<VRTK_UIPointer>().enabled))
+        {
+            _out.WriteLine("nothing to point at: " + name);
+            return;
+        }
+        if (_pointed != null)
+        {
+            _pointed.PointerExit();
+        }
+        _pointed = target;
+        target.PointerEnter();
     }
 
     static GameObject Rig()

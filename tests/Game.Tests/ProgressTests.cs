@@ -55,4 +55,33 @@ public class ProgressTests
         Assert.True(item.GetComponent<VRTK_InteractableObject>().isGrabbable);
         Assert.Equal(RigidbodyConstraints.None, item.GetComponent<Rigidbody>().constraints);
     }
+
+    [Fact]
+    public void BuyingAProgressItemSpendsAncientCoinsAndRaisesItsStatAlsoAfterARestart()
+    {
+        var data = TestHost.NewDataFolder();
+        var host = TestHost.Start(data);
+        host.Run("wait 1");
+        Console(host, "player ancientcoins 50");
+
+        // Into the explorer's shop bubble; holding the trigger a second buys its first item.
+        host.Run("move -14 0 4");
+        host.Run("wait 1");
+        host.Run("press R trigger");
+        host.Run("wait 1.5");
+        host.Run("release R trigger");
+
+        var handle = Object.FindObjectOfType<PlayerSwordHandle>().GetComponent<MeshFilter>();
+        Assert.Equal(47, GameHandler.instance.playerLiving.GlobalAncientCoins);
+        Assert.Equal(1, PlayerPrefs.GetInt("progress_shop_explorer"));
+        Assert.Equal(6, GameHandler.instance.playerLiving.SwordDamage);
+        Assert.Equal("handle_1", handle.sharedMesh.name);
+
+        host = TestHost.Start(data);
+        host.Run("wait 1");
+        handle = Object.FindObjectOfType<PlayerSwordHandle>().GetComponent<MeshFilter>();
+        Assert.Equal(47, GameHandler.instance.playerLiving.GlobalAncientCoins);
+        Assert.Equal(6, GameHandler.instance.playerLiving.SwordDamage);
+        Assert.Equal("handle_1", handle.sharedMesh.name);
+    }
 }
