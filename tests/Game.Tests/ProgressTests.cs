@@ -84,4 +84,79 @@ public class ProgressTests
         Assert.Equal(6, GameHandler.instance.playerLiving.SwordDamage);
         Assert.Equal("handle_1", handle.sharedMesh.name);
     }
+
+    static GameObject Block(string id, float x, float z)
+    {
+        return Object.Instantiate(Prefabs.Get("block_" + id), new Vector3(x, 0, z), Quaternion.identity);
+    }
+
+    [Fact]
+    public void TooLittleCashBuysNothingButAStoreVoucherMakesTheItemFree()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        Block("shopkeeper", 6, -7);
+        var stand = Block("shop_stand", 6, -10);
+        host.Run("wait 0.1");
+        var item = stand.GetComponentInChildren<ItemBase>();
+        var player = GameHandler.instance.playerLiving;
+
+        TouchStand(host, stand);
+        host.Run("press L trigger");
+        host.Run("release L trigger");
+        Assert.True(item.currentlyInShop);
+
+        Console(host, "applyupgrade STORE_VOUCHER");
+        Assert.Equal(0, item.PriceInShop);
+        host.Run("hand L 0 1 0");
+        TouchStand(host, stand);
+        host.Run("press L trigger");
+        Assert.False(item.currentlyInShop);
+        Assert.Equal(0, player.currentCash);
+        Assert.Equal(0, player.freeStoreItems);
+    }
+
+    [Fact]
+    public void KillingTheShopkeeperFreesItemsAndRaisesPricesKillingTheBlackMarketKeeperRemovesItsStand()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var keeper = Block("shopkeeper", 6, -7);
+        var stand = Block("shop_stand", 6, -10);
+        var black = Block("blackmarket", -6, -10);
+        host.Run("wait 0.1");
+        var item = stand.GetComponentInChildren<ItemBase>();
+        var blackStand = black.GetComponentInChildren<BuyItem>();
+        var player = GameHandler.instance.playerLiving;
+
+        keeper.GetComponent<LivingBase>().DoHit(player.gameObject, 100);
+        black.GetComponent<LivingBase>().DoHit(player.gameObject, 100);
+        host.Run("wait 0.1");
+        Assert.False(item.currentlyInShop);
+        Assert.True(item.GetComponent<VRTK_InteractableObject>().isGrabbable);
+        Assert.Equal(1.5f, player.shopPriceMultiplier);
+        Assert.Equal(1, GameHandler.instance.unlockHandler.ShopkeepersKilled);
+        Assert.True(blackStand == null);
+    }
+
+    [Fact]
+    public void AStatisticPastItsThresholdUnlocksAtStartAndTheOpenCompendiumShowsItWhenPointedAt()
+    {
+        var data = TestHost.NewDataFolder();
+        var host = TestHost.Start(data);
+        host.Run("wait 1");
+        GameHandler.instance.unlockHandler.CashSpendInShop = 100;
+        host = TestHost.Start(data);
+        host.Run("wait 1");
+        var all = GameHandler.instance.progressHandler.GetAllUpgrades().Select(u => u.upgrade).ToList();
+        Assert.Equal(1, PlayerPrefs.GetInt("unlocked_STORE_VOUCHER"));
+
+        host.Run("move 14 0 2");
+        host.Run("wait 0.5");
+        host.Run("point compendium_pickup(Clone) " + all.IndexOf(ITEM_UPGRADES.STORE_VOUCHER));
+        Assert.Contains("[text] PickupDesc: YOU HAVE NOT FOUND THIS ITEM YET", TestHost.Screen());
+        host.Run("point compendium_pickup(Clone) " + all.IndexOf(ITEM_UPGRADES.GOLD_INGOT));
+        Assert.Contains("[text] PickupName: LOCKED", TestHost.Screen());
+        Assert.Contains("[text] PickupDesc: SPEND 500 COINS IN SHOPS", TestHost.Screen());
+    }
 }
