@@ -129,10 +129,18 @@ public class Commands
             t.isOn = !t.isOn;
             return;
         }
-        if (!GUI.HostClick(name))
+        if (GUI.HostClick(name))
         {
-            _out.WriteLine("no button " + name);
+            return;
         }
+        // A UI Button by the text on it (the editor's block, tile and enemy buttons are clones of one template).
+        var labelled = Active().FirstOrDefault(g => g.GetComponent<Button>() != null && g.GetComponentsInChildren<TMP_Text>().Any(t => t.text == name));
+        if (labelled != null)
+        {
+            labelled.GetComponent<Button>().onClick.Invoke();
+            return;
+        }
+        _out.WriteLine("no button " + name);
     }
 
     /// <summary>Picks the option whose text is OPTION (or whose index it is) in the dropdown on the object named name.</summary>
@@ -218,9 +226,21 @@ public class Commands
                 return;
             }
             c.transform.position = target.transform.position;
+            PlaceHand(c);
             return;
         }
         c.transform.position = new Vector3(F(parts[2]), F(parts[3]), F(parts[4]));
+        PlaceHand(c);
+    }
+
+    /// <summary>The physics hand (HandBase) is placed with its controller, not swept into what is there.</summary>
+    static void PlaceHand(GameObject c)
+    {
+        bool left = c.name.StartsWith("Left");
+        foreach (var h in UnityEngine.Object.FindObjectsOfType<HandBase>().Where(h => h.leftHand == left))
+        {
+            h.controllerPhysics.position = c.transform.position;
+        }
     }
 
     static GameObject Nearest(string name, Vector3 from)
@@ -268,7 +288,7 @@ public class Commands
     /// Whether the player can see g's UI: no ancestor scaled to zero (closed panels, popped-down
     /// bubbles), and near the headset unless it is on a screen canvas (a root named "...ScreenCanvas").
     /// </summary>
-    static bool OnScreen(GameObject g, Vector3? head)
+    static bool OnScreen(GameObject g, Vector3? head, Camera view = null)
     {
         for (var t = g.transform; t != null; t = t.parent)
         {
@@ -281,6 +301,12 @@ public class Commands
         {
             return true;
         }
+        if (view != null)
+        {
+            // The room editor's top-down camera fills the screen: what lies under it shows.
+            var d = g.transform.position - view.transform.position;
+            return d.y < 0 && d.y > -50 && Mathf.Abs(d.x) <= view.orthographicSize * view.aspect && Mathf.Abs(d.z) <= view.orthographicSize;
+        }
         return head == null || Vector3.Distance(head.Value, g.transform.position) <= ScreenDistance;
     }
 
@@ -291,9 +317,11 @@ public class Commands
         string lastRoot = null;
         var cam = GameObject.FindGameObjectWithTag("MainCamera");
         Vector3? head = cam != null ? cam.transform.position : (Vector3?)null;
+        var eye = GameObject.Find("ModderCamera");
+        var view = eye != null ? eye.GetComponent<Camera>() : null;
         foreach (var g in Active())
         {
-            if (!OnScreen(g, head))
+            if (!OnScreen(g, head, view))
             {
                 continue;
             }
