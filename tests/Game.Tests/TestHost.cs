@@ -28,6 +28,8 @@ public static class TestHost
             args.Add("modder");
         }
         args.AddRange(more);
+        // One seed for every test, so the floors and rolls a test meets are the same each run.
+        UnityEngine.Random.InitState(1);
         Host.Start(args.ToArray());
         return new Commands(TextWriter.Null);
     }
