@@ -26,7 +26,7 @@ public class Commands
 
     /// <summary>
     /// Runs one command. Input commands (key, hold, free, type, click, mouse, mouseclick, move,
-    /// hand, press, release, choose) then run one frame so they take effect; wait runs frames.
+    /// hand, turn, press, release, choose) then run one frame so they take effect; wait runs frames.
     /// </summary>
     public void Run(string line)
     {
@@ -74,6 +74,9 @@ public class Commands
                     break;
                 case "hand":
                     Hand(parts);
+                    break;
+                case "turn":
+                    Controller(parts[1]).transform.rotation = Quaternion.Euler(F(parts[2]), F(parts[3]), F(parts[4]));
                     break;
                 case "swing":
                     Swing(parts);

@@ -277,7 +277,8 @@ public static partial class Prefabs
     {
         var pot = Item<ItemPotion>(id, name, value, Rarity.UNCOMMON, 15, null, true, new Vector3(0.1f, 0.2f, 0.1f));
         var go = pot.gameObject;
-        Add<MeshCollider>(go, m => m.sharedMesh = Mesh(id));
+        // The bottle's mesh collider: the bottle's size (the placeholder art mesh is a unit quad).
+        Add<MeshCollider>(go, m => m.sharedMesh = new Mesh { name = id, vertices = new[] { new Vector3(-0.05f, -0.1f, -0.05f), new Vector3(0.05f, 0.1f, 0.05f) } });
         Add<ThrowableBase>(go, l => { l.maxHealth = 1; l.health = 1; });
         Add<CollisionEnhancer>(go);
         var particles = Add<ParticleSystem>(Obj("Particles", go));
@@ -286,7 +287,10 @@ public static partial class Prefabs
         Add<MeshFilter>(filler);
         var corkGo = Obj("Cork", go, new Vector3(0, 0.12f, 0));
         Add<SphereCollider>(corkGo, s => s.radius = 0.03f);
-        Body(corkGo, false, true);
+        // Kinematic: the joint stand-in holds nothing, so the cork rides on the bottle as its child;
+        // pulling it away breaks the joint (PotionCork.OnJointBreak opens the potion).
+        Body(corkGo, true, false);
+        Add<ConfigurableJoint>(corkGo, j => j.connectedBody = go.GetComponent<Rigidbody>());
         var corkVrtk = Add<VRTK_InteractableObject>(corkGo, i => i.isGrabbable = true);
         var anchor = Obj("CorkAnchor", go, new Vector3(0, 0.12f, 0));
         var cork = Add<PotionCork>(corkGo, c => { c.vrtkObj = corkVrtk; c.soundPlop = Clip("plop"); c.corkAnchorPos = anchor.transform; });

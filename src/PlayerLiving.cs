@@ -443,7 +443,7 @@ public class PlayerLiving : LivingBase
                     SetFlying(false);
                 break;
             case ItemPotion.POTIONTYPE.RETURNING:
-                var spawnPoint = GameObject.Find("SpawnEntranceDungeon");
+                var spawnPoint = GameObject.Find("spawn_entrance_dungeon");
                 if (spawnPoint == null)
                 {
                     Debug.LogError("Could not find SpawnEntranceDungeon object! It is needed to Teleport the player to the correct location!");

@@ -308,7 +308,7 @@ namespace UnityEngine
         }
     }
 
-    // ---------------------------------------------------------------- joints (plain holders)
+    // ---------------------------------------------------------------- joints (plain holders that can break)
 
     public struct JointDrive
     {
@@ -546,6 +546,7 @@ namespace UnityEngine
         private static readonly List<Entry> _static = new List<Entry>();
         private static readonly List<Entry> _dynamic = new List<Entry>();
         private static readonly List<Rigidbody> _bodies = new List<Rigidbody>();
+        private static readonly List<Joint> _joints = new List<Joint>();
         private static readonly Dictionary<Rigidbody, List<Entry>> _bodyColliders = new Dictionary<Rigidbody, List<Entry>>(new RefComparer<Rigidbody>());
         private static readonly Grid _staticGrid = new Grid();
         private static readonly Grid _dynamicGrid = new Grid();
@@ -635,6 +636,7 @@ namespace UnityEngine
         {
             _entryCount = 0;
             _bodies.Clear();
+            _joints.Clear();
             foreach (GameObject go in Engine.SceneObjects)
             {
                 if (!Counts(go))
@@ -662,6 +664,10 @@ namespace UnityEngine
                     else if (comp is Rigidbody rb && Object.IsAlive(rb))
                     {
                         _bodies.Add(rb);
+                    }
+                    else if (comp is Joint j && Object.IsAlive(j) && j.breakForce < float.PositiveInfinity && j.connectedBody != null)
+                    {
+                        _joints.Add(j);
                     }
                 }
             }
@@ -785,9 +791,29 @@ namespace UnityEngine
                 st.hasPrev = true;
             }
             PruneBodyStates();
+            BreakJoints(dt);
 
             FindPairs();
             SendPairMessages();
+        }
+
+        /// <summary>
+        /// A joint holds nothing here, but breaks as in Unity: when its anchor is pulled away from
+        /// the connected body's anchor by more than breakForce allows (mass x distance / dt²), it
+        /// is removed and OnJointBreak(breakForce) is sent.
+        /// </summary>
+        private static void BreakJoints(float dt)
+        {
+            foreach (Joint j in _joints)
+            {
+                Rigidbody own = j.GetComponent<Rigidbody>();
+                float gap = Vector3.Distance(j.transform.TransformPoint(j.anchor), j.connectedBody.transform.TransformPoint(j.connectedAnchor));
+                if ((own != null ? own.mass : 1f) * gap / (dt * dt) > j.breakForce)
+                {
+                    Engine.SendMessage(j.gameObject, "OnJointBreak", j.breakForce);
+                    Object.Destroy(j);
+                }
+            }
         }
 
         private static readonly List<Rigidbody> _stale = new List<Rigidbody>();
