@@ -451,7 +451,6 @@ public static partial class Prefabs
         Box(chest, new Vector3(1, 0.8f, 0.6f), false, new Vector3(0, 0.4f, 0)).sharedMaterial = PhysMat("wood");
         Art(chest, Mesh("chest"));
         Add<Animator>(chest);
-        Add<LivingBase>(chest, l => { l.maxHealth = 1; l.health = 1; l.destroyOnDeath = false; l.invincible = true; });
         var lockGo = Obj("Lock", chest, new Vector3(0, 0.5f, 0.35f));
         Body(lockGo, true, false);
         Box(lockGo, new Vector3(0.15f, 0.15f, 0.1f), false);
@@ -461,7 +460,7 @@ public static partial class Prefabs
         var lk = Add<Lock>(lockGo, l => { l.displayName = "LOCK"; l.displayDesc = "USE A KEY"; l.destroyParticles = Get("effect_destroy"); l.cantUnlockSound = Clip("locked"); l.unlockSound = Clip("unlock"); });
         var parent = Obj("SpawnParent", chest, new Vector3(0, 0.6f, 0));
         var table = Add<DropTables>(chest, d => d.entries = DropTableEntries());
-        Add<Chest>(chest, c => { c.spawnParent = parent.transform; c.openSound = Clip("chest_open"); c.correspondingLock = lk; c.dropTable = table; c.newItemParticles = Add<ParticleSystem>(Obj("NewItem", chest)); });
+        Add<Chest>(chest, c => { c.maxHealth = 1; c.destroyOnDeath = false; c.spawnParent = parent.transform; c.openSound = Clip("chest_open"); c.correspondingLock = lk; c.dropTable = table; c.newItemParticles = Add<ParticleSystem>(Obj("NewItem", chest)); });
         return chest;
     }
 
