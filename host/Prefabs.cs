@@ -209,10 +209,12 @@ public static partial class Prefabs
         Add<ThrowableBase>(Get("food_apple"), l => { l.maxHealth = 1; l.health = 1; });
         Item<ItemFood>("food_meat", "MEAT", "HOLD TO YOUR MOUTH: +2 HP", Rarity.UNCOMMON, 10, f => { f.healAmount = 2; f.highlightInfoSprite = Sprite("food_meat"); });
         Add<ThrowableBase>(Get("food_meat"), l => { l.maxHealth = 1; l.health = 1; });
-        Item<ItemKey>("key", "KEY", "OPENS A LOCK", Rarity.COMMON, 10);
-        Item<AncientCoin>("ancient_coin", "ANCIENT COIN", "USE: +1 ANCIENT COIN", Rarity.RARE, 20, a => a.pickupSound = Clip("ancient_coin"));
-        Item<ItemBomb>("bomb", "BOMB", "EXPLODES", Rarity.COMMON, 10, null);
-        Add<ThrowableBase>(Get("bomb"), l => { l.maxHealth = 1; l.health = 1; });
+        // Items whose effect is OnUse are usable (touch or hold, then the trigger).
+        Usable(Item<ItemKey>("key", "KEY", "OPENS A LOCK", Rarity.COMMON, 10));
+        Usable(Item<AncientCoin>("ancient_coin", "ANCIENT COIN", "USE: +1 ANCIENT COIN", Rarity.RARE, 20, a => a.pickupSound = Clip("ancient_coin")));
+        Usable(Item<ItemBomb>("bomb", "BOMB", "EXPLODES", Rarity.COMMON, 10, null));
+        // A bomb that breaks (thrown hard) leaves an explosion as its death effect.
+        Add<ThrowableBase>(Get("bomb"), l => { l.maxHealth = 1; l.health = 1; l.deathParticles = Get("explosion"); });
 
         // Coins: sucked in by the player.
         var coin = P("coin", null, null, true);
@@ -253,6 +255,7 @@ public static partial class Prefabs
                 x.upgrades = kv.Value.Select(UpgradeInfo).ToArray();
             });
             Add<ItemCreator>(up.gameObject, c => { c.applyToMeshCollider = false; c.sprite = Sprite("upgrade_" + kv.Key); });
+            Usable(up);
             upgradeItems.Add(up);
         }
         _upgradeItems = upgradeItems.ToArray();
@@ -270,7 +273,13 @@ public static partial class Prefabs
             f.pickupParticles = Get("effect_pickup");
         });
         Add<ItemCreator>(go, c => { c.applyToMeshCollider = false; c.sprite = Sprite("fair_upgrade"); });
+        Usable(fair);
         return fair;
+    }
+
+    static void Usable(ItemBase item)
+    {
+        item.GetComponent<VRTK_InteractableObject>().isUsable = true;
     }
 
     static void Potion(string id, ItemPotion.POTIONTYPE type, string name, string value, float duration)

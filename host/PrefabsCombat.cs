@@ -22,7 +22,7 @@ public static partial class Prefabs
         Art(go);
         Add<VRTK_InteractableObject>(go, i => i.isGrabbable = true);
         Add<VRTK_FixedJointGrabAttach>(go);
-        var blade = Add<BladeCreator>(go, b => { b.applyToMeshCollider = false; b.sprite = Sprite("blade"); b.modifications = BladeMods("sword"); b.colorsToIgnore = new Color[0]; });
+        var blade = Add<BladeCreator>(go, b => { b.applyToMeshCollider = false; b.generateOnStart = true; b.sprite = Sprite("blade"); b.modifications = BladeMods("sword"); b.colorsToIgnore = new Color[0]; });
         var handleGo = handle != null ? handle.gameObject : Obj("Handle", go);
         handleGo.transform.SetParent(go.transform, false);
         handleGo.transform.localPosition = Vector3.zero;

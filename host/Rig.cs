@@ -103,7 +103,7 @@ public static class Rig
         Art(knifeGo);
         Add<VRTK_InteractableObject>(knifeGo, i => i.isGrabbable = true);
         Add<VRTK_FixedJointGrabAttach>(knifeGo);
-        Add<BladeCreator>(knifeGo, b => { b.applyToMeshCollider = false; b.colorsToIgnore = new Color[0]; b.sprite = Sprite("knife"); b.modifications = Prefabs.BladeMods("knife"); });
+        Add<BladeCreator>(knifeGo, b => { b.applyToMeshCollider = false; b.generateOnStart = true; b.colorsToIgnore = new Color[0]; b.sprite = Sprite("knife"); b.modifications = Prefabs.BladeMods("knife"); });
         var trail = Obj("Trail", knifeGo);
         p.knife = Add<ItemThrowingKnife>(knifeGo, k =>
         {
