@@ -271,8 +271,8 @@ public static partial class Prefabs
         ChestBlock("chest_locked", true);
         var itemSpawn = B("item_spawn", "DontOptimizeCombine");
         var isTable = Add<DropTables>(itemSpawn, d => d.entries = DropTableEntries());
-        Add<ItemSpawn>(itemSpawn, s => s.dropTable = isTable);
-        Add<PotionSpawn>(B("potion_spawn", "DontOptimizeCombine"), s => s.potionList = new[] { "potion_health", "potion_levitation", "potion_rage", "potion_focus", "potion_vision" }.Select(n => Get(n).GetComponent<ItemBase>()).ToArray());
+        Add<ItemSpawn>(itemSpawn, s => { s.dropTable = isTable; s.spawnProbability = 1f; });
+        Add<PotionSpawn>(B("potion_spawn", "DontOptimizeCombine"), s => { s.spawnProbability = 1f; s.potionList = new[] { "potion_health", "potion_levitation", "potion_rage", "potion_focus", "potion_vision" }.Select(n => Get(n).GetComponent<ItemBase>()).ToArray(); });
         Add<RandomItemSpawner>(B("random_item", "DontOptimizeCombine"), r =>
         {
             r.dropPositions = new[] { new RandomItemSpawner.DropPosition { offset = Vector3.up * 0.5f, spawnProbability = 1f } };
