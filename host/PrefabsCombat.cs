@@ -17,6 +17,7 @@ public static partial class Prefabs
         var go = parent == null && Engine.PrefabMode ? P(name, "PlayerWeapon", null, spawnable) : Obj(name, parent, pos, "PlayerWeapon");
         go.transform.position = pos;
         Body(go);
+        Add<Velocity>(go); // what grass and knockback read from the weapon
         Add<CapsuleCollider>(go, c => { c.radius = 0.04f; c.height = 1f; c.direction = 2; c.isTrigger = true; });
         Box(go, new Vector3(0.05f, 0.05f, 1f), false, new Vector3(0, 0, 0.5f)).sharedMaterial = PhysMat("metal");
         Art(go);
@@ -155,6 +156,7 @@ public static partial class Prefabs
             x.deathSounds = new[] { Clip("enemy_death") };
         });
         Add<DropTable>(go, d => d.dropEntries = new[] { Drop(Get("coin"), 1f, 1, 4) });
+        Add<EffectHandler>(go); // fire, poison and zaps from the weapons' upgrades
         init?.Invoke(go, e);
         foreach (var ai in go.GetComponents<AI>())
         {
@@ -257,6 +259,12 @@ public static partial class Prefabs
             Body(sword, true, false);
             var es = Add<EnemySword>(sword, s => { s.swingSound = Clip("swing"); s.damageOnPlayer = 1; });
             e.attackDistance = 1.5f;
+            // A helmet that takes the sword's hits on the head until it breaks.
+            var helmet = Obj("Helmet", g, new Vector3(0, 0.9f, 0), "Enemy");
+            Box(helmet, new Vector3(0.4f, 0.2f, 0.4f)).sharedMaterial = PhysMat("metal");
+            var armor = Add<ArmorPiece>(helmet, a => { a.livingToWatch = e; a.hitCooldown = 0.1f; a.showHitSplashs = true; a.hitImpactType = PhysMat("metal"); });
+            Add<EffectHandler>(helmet); // arrows hit armour through DoEffectHit
+            e.armorInfos = new[] { new HumanBase.ArmorInfo { armorPiece = armor, health = 8, probToBeEnabled = 1f } };
             var aim = Obj("AimBone", g, new Vector3(0, 1.2f, 0));
             var ik = Add<RootMotion.FinalIK.AimIK>(g);
             ik.solver.transform = aim.transform;
