@@ -96,31 +96,13 @@ public class BulletBase : LivingBase
         }
         else if (_inverted)
         {
-            LivingBase _living = GetLiving(other);
+            LivingBase _living = Util.GetLiving(other);
             if (_living != null && _living != this)
             {
                 _living.DoHit(gameObject, damage, ATTACKTYPE.UNDEFINED, transform.position);
             }
         }
         Die();
-    }
-
-    private static LivingBase GetLiving(Collider other)
-    {
-        LivingBase _living = other.GetComponent<LivingBase>();
-        if (_living == null && other.attachedRigidbody != null)
-        {
-            _living = other.attachedRigidbody.GetComponent<LivingBase>();
-        }
-        if (_living == null)
-        {
-            EnemyBaseReference _ref = other.GetComponent<EnemyBaseReference>();
-            if (_ref != null)
-            {
-                _living = _ref.enemy;
-            }
-        }
-        return _living;
     }
 
     private void Die()

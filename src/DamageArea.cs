@@ -15,19 +15,7 @@ public class DamageArea : MonoBehaviour
         {
             return;
         }
-        LivingBase _living = other.GetComponent<LivingBase>();
-        if (_living == null && other.attachedRigidbody != null)
-        {
-            _living = other.attachedRigidbody.GetComponent<LivingBase>();
-        }
-        if (_living == null)
-        {
-            EnemyBaseReference _ref = other.GetComponent<EnemyBaseReference>();
-            if (_ref != null)
-            {
-                _living = _ref.enemy;
-            }
-        }
+        LivingBase _living = Util.GetLiving(other);
         if (_living != null && _living.RealHealth > 0)
         {
             _living.DoHit(gameObject, damage, attacktype, other.transform.position);

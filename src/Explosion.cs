@@ -18,7 +18,7 @@ public class Explosion : MonoBehaviour
         HashSet<LivingBase> _hit = new HashSet<LivingBase>();
         foreach (Collider _c in Physics.OverlapSphere(transform.position, radius))
         {
-            LivingBase _living = GetLiving(_c);
+            LivingBase _living = Util.GetLiving(_c);
             if (_living == null || Util.IsPlayerTag(_living.tag) || !_hit.Add(_living))
             {
                 continue;
@@ -26,23 +26,5 @@ public class Explosion : MonoBehaviour
             _living.DoHit(gameObject, damage, ATTACKTYPE.UNDEFINED, _c.transform.position);
         }
         Destroy(gameObject, _lifeTime);
-    }
-
-    private static LivingBase GetLiving(Collider other)
-    {
-        LivingBase _living = other.GetComponent<LivingBase>();
-        if (_living == null && other.attachedRigidbody != null)
-        {
-            _living = other.attachedRigidbody.GetComponent<LivingBase>();
-        }
-        if (_living == null)
-        {
-            EnemyBaseReference _ref = other.GetComponent<EnemyBaseReference>();
-            if (_ref != null)
-            {
-                _living = _ref.enemy;
-            }
-        }
-        return _living;
     }
 }

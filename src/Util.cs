@@ -157,4 +157,26 @@ public static class Util
             }
         }
     }
+
+    /// <summary>
+    /// The living a collider belongs to: on its object, on its rigidbody's object, or behind an
+    /// EnemyBaseReference; null if none.
+    /// </summary>
+    public static LivingBase GetLiving(Collider other)
+    {
+        LivingBase _living = other.GetComponent<LivingBase>();
+        if (_living == null && other.attachedRigidbody != null)
+        {
+            _living = other.attachedRigidbody.GetComponent<LivingBase>();
+        }
+        if (_living == null)
+        {
+            EnemyBaseReference _ref = other.GetComponent<EnemyBaseReference>();
+            if (_ref != null)
+            {
+                _living = _ref.enemy;
+            }
+        }
+        return _living;
+    }
 }
