@@ -155,6 +155,7 @@ public static partial class Prefabs
             x.deathSounds = new[] { Clip("enemy_death") };
         });
         Add<DropTable>(go, d => d.dropEntries = new[] { Drop(Get("coin"), 1f, 1, 4) });
+        Add<EffectHandler>(go);
         init?.Invoke(go, e);
         foreach (var ai in go.GetComponents<AI>())
         {
@@ -200,13 +201,13 @@ public static partial class Prefabs
         var proj = Get("projectile");
         Enemy<EnemyBase>("walker", 10, 1, (g, e) => AddAi<AIWalkToEnemy>(g, a => a.moveSpeed = 1.5f));
         Enemy<EnemyBase>("jumper", 8, 1, (g, e) => AddAi<AIJumpToEnemy>(g, a => { a.moveSpeed = 1.5f; a.jumpStrength = 3f; a.jumpSound = Clip("jump"); }));
-        Enemy<EnemyBase>("flyer", 6, 1, (g, e) => { g.GetComponent<Rigidbody>().useGravity = false; AddAi<AIFlyToPlayer>(g, a => { a.moveSpeed = 2f; a.flappingSound = Clip("flap"); a.flappingSoundInterval = 0.5f; }); });
+        Enemy<EnemyBase>("flyer", 6, 1, (g, e) => { g.GetComponent<Rigidbody>().useGravity = false; AddAi<AIFlyToPlayer>(g, a => { a.moveSpeed = 2f; a.rotationSpeed = 5f; a.flappingSound = Clip("flap"); a.flappingSoundInterval = 0.5f; }); });
         Enemy<EnemyBase>("charger", 6, 1, (g, e) => { g.GetComponent<Rigidbody>().useGravity = false; AddAi<AIChargeFlyToPlayer>(g, a => { a.chargeSpeed = 3f; a.timeToChargeUp = 1f; a.chargeSound = Clip("charge"); a.letGoSound = Clip("let_go"); }); });
         Enemy<EnemyBat>("bat", 4, 1, (g, e) =>
         {
             g.GetComponent<Rigidbody>().useGravity = false;
             e.collisionSphere = Add<SphereCollider>(g, s => s.radius = 0.2f);
-            AddAi<AIFlyToPlayer>(g, a => { a.moveSpeed = 2.5f; a.flappingSound = Clip("flap"); a.flappingSoundInterval = 0.5f; });
+            AddAi<AIFlyToPlayer>(g, a => { a.moveSpeed = 2.5f; a.rotationSpeed = 5f; a.flappingSound = Clip("flap"); a.flappingSoundInterval = 0.5f; });
         }, 0.3f);
         Enemy<EnemyBase>("ghost", 8, 0, (g, e) =>
         {
@@ -217,7 +218,7 @@ public static partial class Prefabs
         Enemy<EnemyBase>("book", 6, 0, (g, e) =>
         {
             g.GetComponent<Rigidbody>().useGravity = false;
-            var shoot = Obj("ShootPos", g, new Vector3(0, 0.3f, 0.3f));
+            var shoot = Obj("ShootPos", g, new Vector3(0, 0.3f, 0.6f)); // outside its own colliders: the book ignores none
             var vis = Obj("ProjectileVis", g);
             AddAi<AIFlyingBook>(g, a => { a.bulletToShoot = Get("projectile_magic"); a.shootDelay = 2f; a.bulletSpeed = 3f; a.shootPos = shoot.transform; a.projectileVis = vis.transform; a.moveSpeed = 1f; a.pathToTravel = new Transform[0]; a.shootingSound = Clip("shoot"); });
         });
@@ -234,7 +235,18 @@ public static partial class Prefabs
         Enemy<EnemyBase>("exploding_bud", 4, 1, (g, e) =>
         {
             AddAi<AIWalkToEnemy>(g, a => a.moveSpeed = 1f);
-            Add<AIExplodingBud>(g, a => { a.projectiles = new[] { proj }; a.living = e; a.mainColliderOfLiving = g.GetComponent<BoxCollider>(); a.shootSound = Clip("shoot"); });
+            // Its projectiles are children, held inert until it dies (BulletBase off, kinematic, collider off).
+            var held = new GameObject[4];
+            for (int i = 0; i < held.Length; i++)
+            {
+                held[i] = Obj("Projectile" + i, g, new Vector3(0, 0.3f, 0), "Bullet");
+                held[i].transform.rotation = Quaternion.Euler(0, 90 * i, 0);
+                Body(held[i], true, false);
+                Add<SphereCollider>(held[i], s => { s.radius = 0.1f; s.isTrigger = true; s.enabled = false; });
+                Add<ParticleSystem>(held[i]);
+                Add<BulletBase>(held[i], x => { x.damage = 1; x.maxHealth = 1; x.health = 1; x.distanceTillDestroy = 20f; });
+            }
+            Add<AIExplodingBud>(g, a => { a.projectiles = held; a.living = e; a.mainColliderOfLiving = g.GetComponent<BoxCollider>(); a.shootSound = Clip("shoot"); });
         });
         Enemy<EnemyBase>("slime", 8, 1, (g, e) =>
         {
@@ -264,6 +276,7 @@ public static partial class Prefabs
             {
                 a.ik = ik;
                 a.moveSpeed = 1.5f;
+                a.stopAtDistance = 1.5f;
                 a.enemySword = es;
                 a.attackInfos = new[] { new AIHumanoidAttack.AttackInfos { animationId = "attack", attackTime = 1f } };
                 a.stepSound = Clip("step");
@@ -271,16 +284,16 @@ public static partial class Prefabs
             });
         }, 0.8f);
         Enemy<EnemyMistKnight>("knight", 30, 2, (g, e) => AddAi<AIWalkToEnemy>(g, a => a.moveSpeed = 1.2f), 0.9f);
-        Enemy<EnemyBeholder>("beholder", 20, 1, (g, e) => { g.GetComponent<Rigidbody>().useGravity = false; AddAi<AIFlyToPlayer>(g, a => a.moveSpeed = 1f); });
+        Enemy<EnemyBeholder>("beholder", 20, 1, (g, e) => { g.GetComponent<Rigidbody>().useGravity = false; AddAi<AIFlyToPlayer>(g, a => { a.moveSpeed = 1f; a.rotationSpeed = 5f; }); });
         Enemy<WizardBase>("wizard", 15, 0, (g, e) =>
         {
             e.bulletToShoot = Get("projectile_magic");
             e.bulletFrequency = 2f;
             e.bulletSpeed = 3f;
             e.attackDistance = 8f;
-            e.stopAttackDistance = 12f;
-            AddAi<AIWalkToEnemy>(g, a => a.moveSpeed = 1f);
-        });
+            e.stopAttackDistance = 2f;
+            AddAi<AIWalkToEnemy>(g, a => { a.moveSpeed = 1f; a.stopAtDistance = 4f; });
+        }, 0.4f); // slim: its bullet starts half a unit ahead, clear of its own box
         // A target dummy (TestTarget) for trying weapons.
         var target = Enemy<EnemyBase>("target", 1000, 0, (g, e) => Add<TestTarget>(g));
     }

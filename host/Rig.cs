@@ -63,8 +63,9 @@ public static class Rig
         // PlayerCollisionObject (a player tag for Util.IsPlayerTag, and the one traps and room
         // activators look for); enemies touching it find the PlayerLiving on the same object.
         var body = Obj("Player", (Transform)null, HomeBase.StartPos + new Vector3(0, 0.8f, 0), "PlayerCollisionObject");
-        Add<CapsuleCollider>(body, c => { c.radius = 0.25f; c.height = 1.6f; c.isTrigger = true; });
+        Add<CapsuleCollider>(body, c => { c.radius = 0.25f; c.height = 1.8f; c.center = new Vector3(0, 0.1f, 0); c.isTrigger = true; });
         Body(body, true, false);
+        Add<EffectHandler>(body);
         var hitEffect = Add<PlayerHitEffect>(Obj("PlayerHitEffect", body), h => h.playerHitSound = Clip("player_hit"));
         var bodyVelocity = Add<Velocity>(body);
         p.player = Add<PlayerLiving>(body, l =>
