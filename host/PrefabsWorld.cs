@@ -116,6 +116,13 @@ public static partial class Prefabs
         var doorway = P("doorway", null, "Static");
         Add<MeshFilter>(doorway, m => m.sharedMesh = Mesh("doorway"));
         Add<MeshRenderer>(doorway);
+        // A challenge room's doorway: its bar (tag ChallengeDoor) waits below ground until ChallengeRoom raises it.
+        var challengeDoor = P("challenge_doorway", null, "Static");
+        Add<MeshFilter>(challengeDoor, m => m.sharedMesh = Mesh("doorway"));
+        Add<MeshRenderer>(challengeDoor);
+        var bar = Obj("ChallengeDoor", challengeDoor, new Vector3(0, -3, 0), "ChallengeDoor", "Static");
+        Box(bar, new Vector3(4, 3, 0.25f), false, new Vector3(0, 1.5f, 0));
+        Art(bar, Mesh("challenge_door"));
         var doorCube = P("door_cube");
         Box(doorCube, new Vector3(0.5f, 0.5f, 0.5f), true);
         Art(doorCube, Mesh("door_cube"));
@@ -138,19 +145,23 @@ public static partial class Prefabs
         Activator(null, "");
 
         // Killer plant: activator, exit, head, potions; the exit opens on its death.
-        var plant = B("boss_killerplant", "Enemy");
-        var plantAct = Activator(plant, "KILLER PLANT");
-        var plantExit = Exit(plant, new Vector3(0, 0, -6));
+        // The plant is a child: it scales itself to nothing until the fight, its trigger and exit must not.
+        var plantBlock = B("boss_killerplant", "DontOptimizeCombine");
+        var plantAct = Activator(plantBlock, "KILLER PLANT");
+        var plantExit = Exit(plantBlock, new Vector3(0, 0, -6));
+        var plant = Obj("Killerplant", plantBlock, Vector3.zero, "Enemy");
         Body(plant, true, false);
         Add<MeshCollider>(plant, m => m.sharedMesh = Mesh("killerplant"));
         Art(plant, Mesh("killerplant"));
         Add<Animator>(plant);
-        var headGo = Obj("Head", plant, new Vector3(0, 2, 0));
+        // The head follows a bone of the plant in position only, so it turns toward the player on its own.
+        var headBone = Obj("HeadBone", plant, new Vector3(0, 2, 0));
+        var headGo = Obj("Head", plantBlock, new Vector3(0, 2, 0));
         var headShoot = Obj("ShootPos", headGo, new Vector3(0, 0, 0.5f));
-        Add<LookAtPlayer>(headGo);
-        var head = Add<BossKillerplantHead>(headGo, h => { h.positionToFollow = headGo.transform; h.shootPos = headShoot.transform; h.spitParticles = Add<ParticleSystem>(Obj("Spit", headGo)); h.spitDamageObject = Get("projectile_spit"); h.soundSpitting = Clip("spit"); });
-        var potionPos = Enumerable.Range(0, 3).Select(i => Obj("PotionPos" + i, plant, new Vector3(i - 1, 0.5f, -2)).transform).ToArray();
-        var upgradeTable = Obj("UpgradeTable", plant, new Vector3(0, 0, -4));
+        Add<LookAtPlayer>(headGo, l => l.distanceToBeginLooking = 20f);
+        var head = Add<BossKillerplantHead>(headGo, h => { h.positionToFollow = headBone.transform; h.shootPos = headShoot.transform; h.spitParticles = Add<ParticleSystem>(Obj("Spit", headGo)); h.spitDamageObject = Get("projectile_spit"); h.soundSpitting = Clip("spit"); });
+        var potionPos = Enumerable.Range(0, 3).Select(i => Obj("PotionPos" + i, plantBlock, new Vector3(i - 1, 0.5f, -2)).transform).ToArray();
+        var upgradeTable = Obj("UpgradeTable", plantBlock, new Vector3(0, 0, -4));
         upgradeTable.SetActive(false);
         Add<BossKillerplant>(plant, k =>
         {
@@ -169,9 +180,12 @@ public static partial class Prefabs
         });
 
         // Maggot boss.
-        var maggot = B("boss_maggot", "Enemy");
-        Activator(maggot, "MAGGOT");
-        Exit(maggot, new Vector3(0, 0, -6));
+        // The maggot is a child: it moves to its dig-up points, which must stay put.
+        var maggotBlock = B("boss_maggot", "DontOptimizeCombine");
+        Activator(maggotBlock, "MAGGOT");
+        Exit(maggotBlock, new Vector3(0, 0, -6));
+        _spawnable.Add(maggotBlock.name); // no room holds it: the console spawns it
+        var maggot = Obj("Maggot", maggotBlock, Vector3.zero, "Enemy");
         Body(maggot, true, false);
         Box(maggot, new Vector3(1.5f, 1, 3), false, new Vector3(0, 0.5f, 0));
         Box(maggot, new Vector3(2f, 1.5f, 3.5f), true, new Vector3(0, 0.5f, 0));
@@ -180,7 +194,7 @@ public static partial class Prefabs
         Add<BossMaggot>(maggot, m =>
         {
             m.maxHealth = 80; m.health = 80; m.touchDamage = 1; m.showHitSplashs = true; m.hitImpactType = PhysMat("flesh");
-            m.digUpPositions = Enumerable.Range(0, 4).Select(i => Obj("DigUp" + i, maggot, new Vector3(i % 2 == 0 ? -3 : 3, 0, i < 2 ? -3 : 3)).transform).ToArray();
+            m.digUpPositions = Enumerable.Range(0, 4).Select(i => Obj("DigUp" + i, maggotBlock, new Vector3(i % 2 == 0 ? -3 : 3, 0, i < 2 ? -3 : 3)).transform).ToArray();
             m.digParticles = Add<ParticleSystem>(Obj("Dig", maggot));
             m.bossAnimator = Add<Animator>(maggot);
             m.minDistanceFromPlayerOnDigUp = 3f;

@@ -125,6 +125,7 @@ public static class Worlds
                     new GenerationDetails.DoorMapping { doorType = "door", possibleObjects = new[] { Prefabs.Get("block_door") } },
                     new GenerationDetails.DoorMapping { doorType = "boss", possibleObjects = new[] { Prefabs.Get("block_boss_door") } },
                     new GenerationDetails.DoorMapping { doorType = "none", possibleObjects = new GameObject[0] },
+                    new GenerationDetails.DoorMapping { doorType = "challenge", possibleObjects = new[] { Prefabs.Get("challenge_doorway") } },
                 },
                 enemyMappings = EnemyMappings(),
                 wallMappings = new[]
