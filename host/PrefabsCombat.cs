@@ -276,7 +276,7 @@ public static partial class Prefabs
             {
                 a.ik = ik;
                 a.moveSpeed = 1.5f;
-                a.stopAtDistance = 1.5f;
+                a.stopAtDistance = 2.2f; // measured to the headset, 1.7 above the floor
                 a.enemySword = es;
                 a.attackInfos = new[] { new AIHumanoidAttack.AttackInfos { animationId = "attack", attackTime = 1f } };
                 a.stepSound = Clip("step");

@@ -1,0 +1,92 @@
+// Jobs 7 and 8: enemies fight back and the player can die; the wave arena opens the floor's exit.
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EnemyTests
+{
+    [Fact]
+    public void SpawnedWalkerReachesThePlayerItsTouchTakesTheHealthAndDeathLoadsTheHomeBaseAgain()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var gh = GameHandler.instance;
+        var player = gh.playerLiving;
+        host.Run("key C");
+        host.Run("type spawn enemy_walker");
+        var walker = Object.FindObjectOfType<AIWalkToEnemy>();
+        var start = walker.transform.position;
+
+        // It registers, sees the player, walks up and its touch takes health off; the hearts follow.
+        host.Run("wait 1.5");
+        Assert.Contains(walker.GetComponent<EnemyBase>(), gh.globalEnemyList);
+        Assert.True(walker.hasSeenTarget);
+        Assert.True(Mathf.Abs(walker.transform.position.z) < 0.5f && start.z > 1f); // from 1.5 ahead to the player at z 0
+        Assert.InRange(player.health, 1, 5);
+        Assert.Contains(TestHost.Screen(), l => l.Contains("heart_half") || l.Contains("heart_empty"));
+
+        for (int i = 0; i < 20 && player.health > 0; i++)
+        {
+            host.Run("wait 0.5");
+        }
+        Assert.True(player.health <= 0);
+        host.Run("wait 0.1");
+        Assert.Contains(TestHost.Screen(), l => l.Contains("YOU ARE DEAD"));
+
+        // The run ends: scene 0 is built again with full health and no enemies.
+        host.Run("wait 7");
+        Assert.True(player == null);
+        Assert.NotSame(gh, GameHandler.instance);
+        Assert.Equal(6, GameHandler.instance.playerLiving.health);
+        Assert.Empty(GameHandler.instance.globalEnemyList);
+        Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void WaveArenaOpensTheExitAfterItsLastWavesEnemiesDie()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        host.Run("key C");
+        host.Run("type generator test_od boss1");
+        host.Run("key C");
+        host.Run("wait 0.5");
+        var waves = Object.FindObjectOfType<BossEnemyWaves>();
+        var exit = waves.GetComponentInChildren<FloorCompleteHandler>();
+        Assert.False(exit.openPart.activeSelf);
+
+        // Entering its trigger starts the waves; each enemy dies as a sword hit kills it (LivingBase.DoHit).
+        var p = waves.transform.position;
+        host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move {0} 0 {1}", p.x, p.z + 2));
+        var player = GameHandler.instance.playerLiving;
+        int kills = 0;
+        for (int i = 0; i < 40 && !exit.openPart.activeSelf; i++)
+        {
+            host.Run("wait 0.5");
+            foreach (var e in GameHandler.instance.globalEnemyList.Where(e => e.health > 0).ToList())
+            {
+                e.DoHit(player.gameObject, 100, ATTACKTYPE.SWORD, e.transform.position);
+                kills++;
+            }
+        }
+
+        // Two waves, one enemy on each of the four spawn points, before the exit opens.
+        Assert.True(exit.openPart.activeSelf);
+        Assert.False(exit.closedPart.activeSelf);
+        Assert.Equal(8, kills);
+    }
+
+    [Fact]
+    public void FireOnThePlayerTicksOnePerIntervalWithTheBurningStatus()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var player = GameHandler.instance.playerLiving;
+        player.ApplyEffect(ATTACKTYPE.FIRE, 4, 2f);
+        host.Run("wait 0.1");
+        Assert.Contains(TestHost.Screen(), l => l.Contains("BURNING"));
+        host.Run("wait 3");
+        Assert.Equal(3, player.health); // ticks at 0, 0.75 and 1.5 s, one each whatever the fire's damage
+        Assert.DoesNotContain(TestHost.Screen(), l => l.Contains("BURNING"));
+    }
+}
