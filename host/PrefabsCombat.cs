@@ -260,7 +260,7 @@ public static partial class Prefabs
             var jump = AddAi<AIJumpToEnemy>(g, a => { a.moveSpeed = 2f; a.jumpStrength = 3f; a.jumpSound = Clip("jump"); });
             AddAi<AIMimic>(g, a => { a.jumpToEnemy = jump; a.soundAwaken = Clip("mimic_awaken"); });
         });
-        Enemy<EnemyBase>("skeleton", 12, 1, (g, e) => AddAi<AISkeletonDefault>(g, a => a.moveSpeed = 1.5f));
+        Enemy<EnemyBase>("skeleton", 12, 1, (g, e) => { AddAi<AISkeletonDefault>(g, a => a.moveSpeed = 1.5f); Add<AINotifyNearbyEnemies>(g, n => { n.notifyRadius = 12f; n.notifyDelay = 0.5f; }); });
         Enemy<EnemyBase>("champion", 25, 2, (g, e) => AddAi<AISkeletonChampion>(g, a => a.moveSpeed = 1.8f));
         Enemy<HumanBase>("humanoid", 20, 0, (g, e) =>
         {
