@@ -55,25 +55,28 @@ public class EnemyTests
         var exit = waves.GetComponentInChildren<FloorCompleteHandler>();
         Assert.False(exit.openPart.activeSelf);
 
-        // Entering its trigger starts the waves; each enemy dies as a sword hit kills it (LivingBase.DoHit).
+        // Entering its trigger starts the waves; the sword (damage set high) kills each enemy that comes.
+        host.Run("key C");
+        host.Run("type player sworddamage 100");
+        host.Run("key C");
         var p = waves.transform.position;
         host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move {0} 0 {1}", p.x, p.z + 2));
         var player = GameHandler.instance.playerLiving;
-        int kills = 0;
-        for (int i = 0; i < 40 && !exit.openPart.activeSelf; i++)
+        for (int i = 0; i < 60 && !exit.openPart.activeSelf; i++)
         {
             host.Run("wait 0.5");
-            foreach (var e in GameHandler.instance.globalEnemyList.Where(e => e.health > 0).ToList())
+            if (GameHandler.instance.globalEnemyList.Any(e => e.health > 0))
             {
-                e.DoHit(player.gameObject, 100, ATTACKTYPE.SWORD, e.transform.position);
-                kills++;
+                host.Run("hand R at enemy_");
+                host.Run("swing R 0 0.8 0");
+                host.Run("swing R 0 -0.4 0");
             }
         }
 
         // Two waves, one enemy on each of the four spawn points, before the exit opens.
         Assert.True(exit.openPart.activeSelf);
         Assert.False(exit.closedPart.activeSelf);
-        Assert.Equal(8, kills);
+        Assert.Equal(8, player.currentKills);
     }
 
     [Fact]
