@@ -71,7 +71,7 @@ public class CombatTests
     static (Commands host, EnemyBase target) ReadyBow()
     {
         var (host, target) = StartWith("enemy_target");
-        foreach (var c in new[] { "move 0 0 -2", "type spawn bow", "wait 0.5", "hand L at bow(Clone)", "press L grip", "press R grip", "release R grip", "hand L 0 0.5 -0.5" })
+        foreach (var c in new[] { "move 0 0 -2", "type spawn bow", "wait 0.5", "hand L at bow(Clone)", "press L grip", "press R grip", "release R grip", "hand L 0 1 -4.5" })
         {
             host.Run(c);
         }
@@ -81,7 +81,7 @@ public class CombatTests
     /// <summary>The right hand takes the string, pulls it back by back and lets go.</summary>
     static void Shoot(Commands host, float back)
     {
-        host.Run("hand R 0 0.5 -0.55");
+        host.Run("hand R 0 1 -4.55");
         host.Run("press R trigger");
         host.Run(FormattableString.Invariant($"swing R 0 0 {-back}"));
         host.Run("release R trigger");
