@@ -517,9 +517,7 @@ public class ModdingHandlerRooms : MonoBehaviour
         currentWorldGenerator.roomCreator.roomFile = _obj;
         SetupMap(1, false);
 
-        // The flags are joined here with no separator, while FlagsDropdownChanged joins them with
-        // ", ".
-        flagsText.text = string.Join("", _obj.roomFlags);
+        flagsText.text = string.Join(", ", _obj.roomFlags);
         
         // The ceiling dropdown maps index 0 to height 6 and index 1 to height 3. Any height above
         // 3 shows as 0.

@@ -16,7 +16,7 @@ public class EditorTests
         // The camera looks straight down at the origin, 45 pixels a unit: tile (1,0) is at 1140,540.
         foreach (var c in new[]
         {
-            "mouse 1140 540", "mouseclick 0", "key R", "choose GroundType wood", "click IsDoor", "click pillar", "choose RoomType default",
+            "mouse 1140 540", "mouseclick 0", "key R", "choose RoomFlags dark", "choose RoomFlags water", "choose GroundType wood", "click IsDoor", "click pillar", "choose RoomType default",
             "click ExtraObjectsMode", "choose Category PROPS", "click spikes", "mouse 1140 720", "wait 0.1", "mouseclick 0",
             "choose Category MOBS", "click enemy_spawn", "mouse 1320 540", "wait 0.1", "mouseclick 0", "mouseclick 1", "click walker",
         })
@@ -47,6 +47,7 @@ public class EditorTests
         var screen = TestHost.Screen();
         Assert.Contains("[text] Name: spikes", screen);
         Assert.Contains("[text] EditorInfo: walker", screen);
+        Assert.Contains("[text] FlagsText: dark, water", screen);
         Assert.Contains("[dropdown] RoomType: default (start, boss1, boss2, default, shop, challenge, unlock, secret, corridor_var_uniform, corridor_var_directional)", screen);
     }
 }
