@@ -71,9 +71,11 @@ public class Spikes : MonoBehaviour
         }
         //final deactivation
         yield return new WaitForSeconds(0.25f);
-        // After deactivation the spikes sink one final time and stay down; the 0.25 s wait lets
-        // any movement still running finish first.
+        // After deactivation the spikes sink one final time and stay down, harmless like any
+        // lowered spikes; the 0.25 s wait lets any movement still running finish first.
         StartCoroutine(DoMovement(true));
+        if (dmgCollider)
+            dmgCollider.enabled = false;
     }
 
     /// <summary>

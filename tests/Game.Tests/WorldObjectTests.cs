@@ -40,6 +40,22 @@ public class WorldObjectTests
     }
 
     [Fact]
+    public void SpikesTurnedOffByTheirPlateNoLongerHurt()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        Place("receiver_spikes", new Vector3(8, 0, -8));
+        host.Run("wait 0.1");
+        host.Run("move 8 0 -8");
+        host.Run("wait 0.5");
+        host.Run("move 8 0 -12");
+        host.Run("wait 5"); // the running cycle ends, then the spikes sink for good
+        host.Run("move 8 0 -6");
+        host.Run("wait 3");
+        Assert.Equal(6, GameHandler.instance.playerLiving.health);
+    }
+
+    [Fact]
     public void WoodBarricadeBreaksAtTheFirstHit()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
