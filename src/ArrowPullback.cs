@@ -82,8 +82,7 @@ public class ArrowPullback : MonoBehaviour
         if (!canGrab)
             return;
         controllerReference = e.controllerReference;
-        // A hand that already holds an item cannot grab the string; the left trigger handler skips
-        // this check.
+        // A hand that already holds an item cannot grab the string.
         if (controllerReference.hand == SDK_BaseController.ControllerHand.Left
             && GameHandler.instance.itemInLeftController != null)
             return;
@@ -115,7 +114,7 @@ public class ArrowPullback : MonoBehaviour
 
     private void LeftControllerEvents_TriggerPressed(object sender, ControllerInteractionEventArgs e)
     {
-        if (!canGrab)
+        if (!canGrab || GameHandler.instance.itemInLeftController != null)
             return;
         Grabbed();
         controllerReference = e.controllerReference;

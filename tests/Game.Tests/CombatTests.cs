@@ -110,6 +110,15 @@ public class CombatTests
         Assert.Equal(1000 - 2, target.health);
     }
 
+    [Fact]
+    public void TheHandHoldingTheBowCannotTakeTheString()
+    {
+        var (host, _) = ReadyBow();
+        host.Run("hand R 0 1 -4.55");
+        host.Run("press L trigger");
+        Assert.False(Object.FindObjectOfType<ArrowPullback>().isGrabbing);
+    }
+
     /// <summary>The trigger on the free left hand brings the knife into it; the hand then rests for the throw.</summary>
     static void KnifeToHand(Commands host)
     {
