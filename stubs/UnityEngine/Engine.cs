@@ -140,15 +140,10 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static string _dataPath = AppContext.BaseDirectory;
         private static string _persistentDataPath = AppContext.BaseDirectory;
 
         /// <summary>The folder that holds gamedata/ (the host sets it).</summary>
-        public static string dataPath
-        {
-            get { return _dataPath; }
-            set { _dataPath = value; }
-        }
+        public static string dataPath { get; set; } = AppContext.BaseDirectory;
 
         /// <summary>Where PlayerPrefs keep their file; setting it makes PlayerPrefs re-read.</summary>
         public static string persistentDataPath

@@ -67,15 +67,10 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        private bool _enabled = true;
         public bool isTrigger;
         public PhysicMaterial sharedMaterial;
 
-        public bool enabled
-        {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
+        public bool enabled { get; set; } = true;
 
         /// <summary>The Rigidbody on this object or the nearest parent that has one.</summary>
         public Rigidbody attachedRigidbody

@@ -23,46 +23,15 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        [SerializeField]
-        private LightType _type = LightType.Point;
-        [SerializeField]
-        private Color _color = Color.white;
-        [SerializeField]
-        private float _intensity = 1f;
-        [SerializeField]
-        private float _range = 10f;
-        [SerializeField]
-        private LightShadows _shadows = LightShadows.None;
+        public LightType type { get; set; } = LightType.Point;
 
-        public LightType type
-        {
-            get { return _type; }
-            set { _type = value; }
-        }
+        public Color color { get; set; } = Color.white;
 
-        public Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
+        public float intensity { get; set; } = 1f;
 
-        public float intensity
-        {
-            get { return _intensity; }
-            set { _intensity = value; }
-        }
+        public float range { get; set; } = 10f;
 
-        public float range
-        {
-            get { return _range; }
-            set { _range = value; }
-        }
-
-        public LightShadows shadows
-        {
-            get { return _shadows; }
-            set { _shadows = value; }
-        }
+        public LightShadows shadows { get; set; } = LightShadows.None;
     }
 
     // Editor drawing: nothing is drawn.
@@ -227,19 +196,7 @@ namespace UnityEngine
         [SerializeField]
         private float _volume = 1f;
         [SerializeField]
-        private float _pitch = 1f;
-        [SerializeField]
-        private bool _loop;
-        [SerializeField]
-        private bool _playOnAwake = true;
-        [SerializeField]
         private float _spatialBlend;
-        [SerializeField]
-        private float _minDistance = 1f;
-        [SerializeField]
-        private float _maxDistance = 500f;
-        [SerializeField]
-        private int _priority = 128;
 
         private bool _isPlaying;
         private float _time;
@@ -256,23 +213,11 @@ namespace UnityEngine
             set { _volume = Mathf.Clamp01(value); }
         }
 
-        public float pitch
-        {
-            get { return _pitch; }
-            set { _pitch = value; }
-        }
+        public float pitch { get; set; } = 1f;
 
-        public bool loop
-        {
-            get { return _loop; }
-            set { _loop = value; }
-        }
+        public bool loop { get; set; }
 
-        public bool playOnAwake
-        {
-            get { return _playOnAwake; }
-            set { _playOnAwake = value; }
-        }
+        public bool playOnAwake { get; set; } = true;
 
         public float spatialBlend
         {
@@ -280,23 +225,11 @@ namespace UnityEngine
             set { _spatialBlend = Mathf.Clamp01(value); }
         }
 
-        public float minDistance
-        {
-            get { return _minDistance; }
-            set { _minDistance = value; }
-        }
+        public float minDistance { get; set; } = 1f;
 
-        public float maxDistance
-        {
-            get { return _maxDistance; }
-            set { _maxDistance = value; }
-        }
+        public float maxDistance { get; set; } = 500f;
 
-        public int priority
-        {
-            get { return _priority; }
-            set { _priority = value; }
-        }
+        public int priority { get; set; } = 128;
 
         public bool isPlaying { get { return _isPlaying; } }
 
@@ -382,24 +315,13 @@ namespace UnityEngine
 
         private static readonly ConditionalWeakTable<Animator, State> _states = new ConditionalWeakTable<Animator, State>();
 
-        [SerializeField]
-        private float _speed = 1f;
 
-        private float _playbackTime;
 
         private State state { get { return _states.GetOrCreateValue(this); } }
 
-        public float speed
-        {
-            get { return _speed; }
-            set { _speed = value; }
-        }
+        public float speed { get; set; } = 1f;
 
-        public float playbackTime
-        {
-            get { return _playbackTime; }
-            set { _playbackTime = value; }
-        }
+        public float playbackTime { get; set; }
 
         public AnimatorControllerParameter[] parameters
         {

@@ -7,14 +7,7 @@ namespace UnityEngine.PostProcessing
     [Serializable]
     public abstract class PostProcessingModel
     {
-        [SerializeField]
-        private bool _enabled;
-
-        public bool enabled
-        {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
+        public bool enabled { get; set; }
     }
 
     [Serializable]
@@ -27,14 +20,8 @@ namespace UnityEngine.PostProcessing
             public float opacity;
         }
 
-        [SerializeField]
-        private Settings _settings = new Settings { color = Color.black, opacity = 1f };
 
-        public Settings settings
-        {
-            get { return _settings; }
-            set { _settings = value; }
-        }
+        public Settings settings { get; set; } = new Settings { color = Color.black, opacity = 1f };
     }
 
     [Serializable]

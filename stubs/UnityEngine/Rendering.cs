@@ -760,31 +760,13 @@ namespace UnityEngine
     public class Renderer : Component
     {
         [SerializeField]
-        private bool _enabled = true;
-        [SerializeField]
         private Material[] _sharedMaterials = new Material[0];
-        [SerializeField]
-        private UnityEngine.Rendering.ShadowCastingMode _shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
-        [SerializeField]
-        private bool _receiveShadows = true;
 
-        public bool enabled
-        {
-            get { return _enabled; }
-            set { _enabled = value; }
-        }
+        public bool enabled { get; set; } = true;
 
-        public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode
-        {
-            get { return _shadowCastingMode; }
-            set { _shadowCastingMode = value; }
-        }
+        public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode { get; set; } = UnityEngine.Rendering.ShadowCastingMode.On;
 
-        public bool receiveShadows
-        {
-            get { return _receiveShadows; }
-            set { _receiveShadows = value; }
-        }
+        public bool receiveShadows { get; set; } = true;
 
         public bool isVisible { get { return true; } }
 
@@ -881,38 +863,13 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        [SerializeField]
-        private Sprite _sprite;
-        [SerializeField]
-        private Color _color = Color.white;
-        [SerializeField]
-        private bool _flipX;
-        [SerializeField]
-        private bool _flipY;
+        public Sprite sprite { get; set; }
 
-        public Sprite sprite
-        {
-            get { return _sprite; }
-            set { _sprite = value; }
-        }
+        public Color color { get; set; } = Color.white;
 
-        public Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
+        public bool flipX { get; set; }
 
-        public bool flipX
-        {
-            get { return _flipX; }
-            set { _flipX = value; }
-        }
-
-        public bool flipY
-        {
-            get { return _flipY; }
-            set { _flipY = value; }
-        }
+        public bool flipY { get; set; }
     }
 
     public class ParticleSystemRenderer : Renderer
@@ -924,12 +881,6 @@ namespace UnityEngine
         // Replaced on every change, never written in place (see Renderer).
         [SerializeField]
         private Vector3[] _positions = new Vector3[0];
-        [SerializeField]
-        private float _startWidth = 1f;
-        [SerializeField]
-        private float _endWidth = 1f;
-        [SerializeField]
-        private bool _useWorldSpace = true;
 
         public int positionCount
         {
@@ -942,23 +893,11 @@ namespace UnityEngine
             }
         }
 
-        public float startWidth
-        {
-            get { return _startWidth; }
-            set { _startWidth = value; }
-        }
+        public float startWidth { get; set; } = 1f;
 
-        public float endWidth
-        {
-            get { return _endWidth; }
-            set { _endWidth = value; }
-        }
+        public float endWidth { get; set; } = 1f;
 
-        public bool useWorldSpace
-        {
-            get { return _useWorldSpace; }
-            set { _useWorldSpace = value; }
-        }
+        public bool useWorldSpace { get; set; } = true;
 
         // Out-of-range indices are ignored, as Unity does (it logs an error).
         public void SetPosition(int index, Vector3 position)
@@ -996,8 +935,6 @@ namespace UnityEngine
         [SerializeField]
         private float _nearClipPlane = 0.3f;
         [SerializeField]
-        private float _farClipPlane = 1000f;
-        [SerializeField]
         private RenderTexture _targetTexture;
         [SerializeField]
         private float _aspect = -1f;
@@ -1026,11 +963,7 @@ namespace UnityEngine
             set { _nearClipPlane = value; }
         }
 
-        public float farClipPlane
-        {
-            get { return _farClipPlane; }
-            set { _farClipPlane = value; }
-        }
+        public float farClipPlane { get; set; } = 1000f;
 
         public RenderTexture targetTexture
         {

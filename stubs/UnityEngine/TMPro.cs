@@ -11,8 +11,6 @@ namespace TMPro
     {
         [SerializeField]
         private string _text = "";
-        [SerializeField]
-        private float _fontSize = 36f;
 
         public virtual string text
         {
@@ -20,11 +18,7 @@ namespace TMPro
             set { _text = value ?? ""; }
         }
 
-        public float fontSize
-        {
-            get { return _fontSize; }
-            set { _fontSize = value; }
-        }
+        public float fontSize { get; set; } = 36f;
 
         public void SetText(string sourceText)
         {

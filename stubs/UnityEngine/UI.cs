@@ -30,15 +30,9 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         [SerializeField]
-        private Sprite _sprite;
-        [SerializeField]
         private float _fillAmount = 1f;
 
-        public Sprite sprite
-        {
-            get { return _sprite; }
-            set { _sprite = value; }
-        }
+        public Sprite sprite { get; set; }
 
         public float fillAmount
         {
@@ -49,14 +43,7 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        [SerializeField]
-        private Texture _texture;
-
-        public Texture texture
-        {
-            get { return _texture; }
-            set { _texture = value; }
-        }
+        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -73,14 +60,7 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        [SerializeField]
-        private bool _interactable = true;
-
-        public bool interactable
-        {
-            get { return _interactable; }
-            set { _interactable = value; }
-        }
+        public bool interactable { get; set; } = true;
     }
 
     public class Button : Selectable
@@ -90,15 +70,9 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField]
-        private ButtonClickedEvent _onClick = new ButtonClickedEvent();
 
         /// <summary>The host clicks a button with onClick.Invoke().</summary>
-        public ButtonClickedEvent onClick
-        {
-            get { return _onClick; }
-            set { _onClick = value; }
-        }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
     }
 
     public class Toggle : Selectable
@@ -195,14 +169,7 @@ namespace UnityEngine.UI
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        [SerializeField]
-        private float _spacing;
-
-        public float spacing
-        {
-            get { return _spacing; }
-            set { _spacing = value; }
-        }
+        public float spacing { get; set; }
     }
 
     public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -218,13 +185,6 @@ namespace UnityEngine
 {
     public class Canvas : MonoBehaviour
     {
-        [SerializeField]
-        private float _scaleFactor = 1f;
-
-        public float scaleFactor
-        {
-            get { return _scaleFactor; }
-            set { _scaleFactor = value; }
-        }
+        public float scaleFactor { get; set; } = 1f;
     }
 }
