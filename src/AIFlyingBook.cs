@@ -53,7 +53,7 @@ public class AIFlyingBook : AI
             if(_shootDelayCounter > shootDelay)
             {
                 _shootDelayCounter = 0;
-                GameHandler.instance.FireMultiProjectile(projectilesToShootAtOnce, projectileDegrees, transform, GameHandler.instance.playerLiving.transform.position - transform.position, bulletToShoot, shootPos.position, null, bulletSpeed, shootingSound);
+                GameHandler.instance.FireMultiProjectile(projectilesToShootAtOnce, projectileDegrees, transform, (GameHandler.instance.playerLiving.transform.position - transform.position).normalized, bulletToShoot, shootPos.position, null, bulletSpeed, shootingSound);
             }
             var lookQauternion = SmoothLookY(GameHandler.instance.playerLiving.transform.position - transform.position, 4f);
             // Only yaw is taken from the smoothed look; pitch and roll come from the rigidbody.

@@ -36,8 +36,10 @@ public abstract class GetSuckedInByPlayer : MonoBehaviour
 
     IEnumerator MoveTowardsPlayer()
     {
-        // Gravity is switched off so that the pull force alone moves the item toward the player.
+        // Gravity and the idle bobbing are switched off so that the pull force alone moves the
+        // item toward the player.
         rigidb.useGravity = false;
+        rotateWhenIdle.enabled = false;
         Vector3 desiredPos = GameHandler.instance.playerHeadset.position + new Vector3(0, -0.7f, 0);
         float speedMulti = 1.5f;
 

@@ -397,7 +397,7 @@ public class IngameConsole : MonoBehaviour
                     return;
                 case "fog":
                     RenderSettings.fog = boolValue;
-                    _message = "Set Fog to " + intValue;
+                    _message = "Set Fog to " + boolValue;
                     return;
                 case "camclipdist":
                     Camera.main.farClipPlane = intValue;
@@ -414,7 +414,7 @@ public class IngameConsole : MonoBehaviour
                     return;
                 case "boundcheck":
                     PlayerLiving.DoBoundCheck = boolValue;
-                    _message = "Set bound check to " + intValue;
+                    _message = "Set bound check to " + boolValue;
                     return;
                 case "endrun":
                     // Invincibility is cleared first so the death call ends the run.

@@ -101,12 +101,12 @@ public class Inventory : MonoBehaviour
 	{
 		if (currentWeaponController == _rightController)
         {
-            // Switching is refused when the left hand holds something that is not one of the
-            // weapons; this check reads the left hand in both handlers.
+            // Switching is refused when the right hand holds something that is not one of the
+            // weapons.
             bool flag = true;
-            if (GameHandler.instance.itemInLeftController != null)
+            if (GameHandler.instance.itemInRightController != null)
             {
-                flag = weaponEquipment.Contains(GameHandler.instance.itemInLeftController.gameObject);
+                flag = weaponEquipment.Contains(GameHandler.instance.itemInRightController.gameObject);
             }
             if (flag)
             {

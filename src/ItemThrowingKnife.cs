@@ -276,7 +276,7 @@ public class ItemThrowingKnife : MonoBehaviour
 		if(_living is EnemyBase)
 		{
 			EnemyBase _eBase = (EnemyBase)_living;
-			_eBase.Knockback(collision.relativeVelocity.normalized * 0.25f, _knockbackStrength, 0.25f);
+			_eBase.Knockback(collision.GetContact(0).point, _knockbackStrength, 0.25f);
 		} 
 
 		HitReactionReference _reference = _living.GetComponent<HitReactionReference>();

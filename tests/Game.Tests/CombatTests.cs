@@ -42,7 +42,11 @@ public class CombatTests
         host.Run("wait 0.1");
         Assert.True(walker == null);
         Assert.Equal(1, player.currentKills);
-        Assert.NotEmpty(Object.FindObjectsOfType<Coin>());
+
+        // The dropped coins fly in to the player standing by and count.
+        host.Run("wait 7");
+        Assert.Empty(Object.FindObjectsOfType<Coin>());
+        Assert.True(player.currentCash > 0);
     }
 
     [Fact]

@@ -116,6 +116,11 @@ public class ItemTests
         var potion = Nearest<ItemPotion>();
         GrabRight(host, potion.gameObject);
         Assert.True(potion.grabbed);
+        // The weapon hand holds a potion: button two leaves the put-away sword parked.
+        host.Run("press R button2");
+        host.Run("release R button2");
+        host.Run("wait 0.5");
+        Assert.Equal(Vector3.one * 1000f, GameObject.Find("PlayerSword").transform.position);
         host.Run("hand R at SlotRight");
         host.Run("release R grip");
         host.Run("wait 0.5");
