@@ -224,6 +224,7 @@ public static class HomeBase
         // The guide talks linearly (trigger for the next line); finishing raises the global progress.
         var guideBubble = guide.GetComponentInChildren<SpeechBubble>();
         guideBubble.linearConfirmMode = true;
+        guideBubble.restartLinearAfterLeave = true;
         guideBubble.eventOnFinish.AddListener(guideBubble.IncreaseGlobalProgress);
 
         // A global progress checker shows the herbalist only after the first progress step.
@@ -236,6 +237,8 @@ public static class HomeBase
     {
         var shop = Obj(name, home, pos);
         var bubble = SpeechBubbleFor(shop, name + "Bubble", new[] { "HOLD THE TRIGGER TO BUY." }, true, false);
+        // Entered again and again: the text starts over on each visit.
+        bubble.restartLinearAfterLeave = true;
         var canvas = Canvas(name + "Canvas", shop, new Vector3(0, 1.6f, 0));
         Add<ProgressShop>(canvas, p =>
         {
