@@ -93,6 +93,7 @@ public static class RoomEditor
         var enemyMode = Add<Toggle>(enemyModeGo);
         TMP("Label", enemyModeGo, "ENEMIES");
         var snap = Dropdown("Snap", canvasGo, new[] { "NO SNAP", "1/16", "1/8", "1/4", "1/2", "1" });
+        snap.value = 3; // 1/4, the snapValue the handler starts with
         var category = Dropdown("Category", canvasGo, Enum.GetNames(typeof(WorldGeneratorEvolved.BuildingBlockCategory)));
 
         var handlerGo = Obj("ModdingHandler");
