@@ -146,13 +146,22 @@ public class Commands
         _out.WriteLine("no button " + name);
     }
 
-    /// <summary>Picks the option whose text is OPTION (or whose index it is) in the dropdown on the object named name.</summary>
+    /// <summary>
+    /// Picks the option whose text is OPTION (or whose index it is) in the dropdown on the object named name,
+    /// or sets the slider there to OPTION.
+    /// </summary>
     void Choose(string name, string option)
     {
-        var go = Active().FirstOrDefault(g => g.name == name && g.GetComponent<TMP_Dropdown>() != null);
+        var go = Active().FirstOrDefault(g => g.name == name && (g.GetComponent<TMP_Dropdown>() != null || g.GetComponent<Slider>() != null));
         if (go == null)
         {
-            _out.WriteLine("no dropdown " + name);
+            _out.WriteLine("no dropdown or slider " + name);
+            return;
+        }
+        var s = go.GetComponent<Slider>();
+        if (s != null)
+        {
+            s.value = F(option);
             return;
         }
         var d = go.GetComponent<TMP_Dropdown>();
