@@ -1,4 +1,4 @@
-// Job 15: the room editor. A room edited, saved and opened again keeps its tiles, extra objects and enemies.
+// Job 15: the room editor. A room edited, saved and opened again keeps its tiles, extra objects, enemies and probability.
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -16,7 +16,7 @@ public class EditorTests
         // The camera looks straight down at the origin, 45 pixels a unit: tile (1,0) is at 1140,540.
         foreach (var c in new[]
         {
-            "mouse 1140 540", "mouseclick 0", "key R", "choose RoomFlags dark", "choose RoomFlags water", "choose GroundType wood", "click IsDoor", "click pillar", "choose RoomType default",
+            "mouse 1140 540", "mouseclick 0", "key R", "choose RoomFlags dark", "choose RoomFlags water", "choose GroundType wood", "click IsDoor", "click pillar", "choose RoomType default", "choose Probability 0.4",
             "click ExtraObjectsMode", "choose Category PROPS", "click spikes", "mouse 1140 720", "wait 0.1", "mouseclick 0",
             "choose Category MOBS", "click enemy_spawn", "mouse 1320 540", "wait 0.1", "mouseclick 0", "mouseclick 1", "click walker",
         })
@@ -26,6 +26,7 @@ public class EditorTests
         TestHost.Answer(file);
         host.Run("click Save");
         Assert.Contains("\"possibleEnemies\":[\"walker\"]", File.ReadAllText(file));
+        Assert.Contains("\"probability\":0.4", File.ReadAllText(file));
 
         host = TestHost.Start(data, true);
         host.Run("wait 2");
@@ -35,6 +36,7 @@ public class EditorTests
 
         var room = ModdingHandlerRooms.instance.currentWorldGenerator.roomCreator.roomFile;
         Assert.Equal("default", room.type);
+        Assert.Equal(0.4f, room.probability);
         Assert.Equal(6, room.tiles.Length);
         var tile = room.GetTileAt(1, 0);
         Assert.Equal(("wood", 90, true), (tile.ground, tile.rot, tile.isDoor));
@@ -48,6 +50,7 @@ public class EditorTests
         Assert.Contains("[text] Name: spikes", screen);
         Assert.Contains("[text] EditorInfo: walker", screen);
         Assert.Contains("[text] FlagsText: dark, water", screen);
+        Assert.Contains("[text] ProbabilityValue: 40%", screen);
         Assert.Contains("[dropdown] RoomType: default (start, boss1, boss2, default, shop, challenge, unlock, secret, corridor_var_uniform, corridor_var_directional)", screen);
     }
 }
