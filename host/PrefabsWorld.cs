@@ -466,6 +466,7 @@ public static partial class Prefabs
 
         var torch = B("torch", "DungeonTorch");
         Art(torch, Mesh("torch"));
+        Add<MeshCombineCanditate>(torch, c => c.type = MeshCombineCanditate.TYPE.DECO);
         Add<Light>(Obj("Light", torch));
         Breakable("pot", new Vector3(0.4f, 0.5f, 0.4f), 1);
         Add<IncreaseUnlockVal>(Get("block_pot"), i => { i.increasePotsDestroyed = true; i.livingBase = Get("block_pot").GetComponent<LivingBase>(); });
@@ -483,6 +484,7 @@ public static partial class Prefabs
         Prop("rubble", new Vector3(1, 0.3f, 1));
         var chainDeco = B("chain", "DontOptimizeCombine");
         Art(chainDeco, Mesh("chain"));
+        Add<MeshCombineCanditate>(chainDeco, c => c.type = MeshCombineCanditate.TYPE.DECO);
         var arc = B("arc", null, "Static");
         Art(arc, Mesh("arc"));
     }

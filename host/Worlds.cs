@@ -140,8 +140,10 @@ public static class Worlds
             w.roomCreator = roomCreator;
             w.enemySpawnPositionPrefab = Prefabs.Get("enemy_spawn_position");
             w.doorCube = Prefabs.Get("door_cube");
-            w.DEBUG_ENABLE_COMBINE = false;
-            w.combineInfos = new CombineInfo[0];
+            w.DEBUG_ENABLE_COMBINE = true;
+            // The art-only decorations (torches, chains) merge into "Combiners DECO", nothing collides with them;
+            // combiners every 64 with radius 32 cover the whole 160 by 160 floor.
+            w.combineInfos = new[] { new CombineInfo { type = MeshCombineCanditate.TYPE.DECO, hasShadow = true, generateCollider = false, layerToSetOn = "Default", material = w.generationDetails.baseMaterial, manhattanRadius = 32f } };
             w.globalProgressToSpawnUnlock = index + 1;
             w.floorToSpawnUnlock = index == 0 ? CURRENT_FLOOR.OVERGROWN_DUNGEON_II : index == 1 ? CURRENT_FLOOR.WITHERED_DUNGEON_I : CURRENT_FLOOR.INFERNAL_DUNGEON_I;
             w.overrideRules = new OverrideRule[0];
