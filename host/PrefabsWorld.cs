@@ -429,7 +429,7 @@ public static partial class Prefabs
         Add<WoodBarricade>(barricade, l => { l.maxHealth = 10; l.health = 10; l.destroyOnDeath = true; l.hitImpactType = PhysMat("wood"); });
 
         // It hangs 2.5 up. Joints are plain here: its own body is what the chain held, let go on its death.
-        var chand = Obj("Chandelier", B("chandelier", "DungeonTorch"), new Vector3(0, 2.5f, 0));
+        var chand = Obj("Chandelier", B("chandelier", "DungeonTorch"), new Vector3(0, 2.5f, 0), "DestroyProp");
         var chandRb = Body(chand, true, true);
         Box(chand, new Vector3(1, 0.3f, 1), false, Vector3.zero);
         Art(chand, Mesh("chandelier"));

@@ -68,6 +68,24 @@ public class WorldObjectTests
     }
 
     [Fact]
+    public void ChandelierHitByTheSwordFallsHurtsThePlayerAndBreaksAPotNearIt()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var chandelier = Place("chandelier", new Vector3(-8, 0, -8)).GetComponentInChildren<Chandelier>();
+        var pot = Place("pot", new Vector3(-7, 0, -8));
+        host.Run("move -8 0 -9");
+        host.Run("wait 0.5");
+        host.Run("hand R at Chandelier");
+        host.Run("swing R 0 0.8 0");
+        host.Run("swing R 0 -0.4 0");
+        host.Run("wait 2");
+        Assert.True(chandelier.transform.position.y < 0.5f);
+        Assert.Equal(5, GameHandler.instance.playerLiving.health);
+        Assert.True(pot == null);
+    }
+
+    [Fact]
     public void StartItemShowsOnTheFirstFloorWithLuck()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
