@@ -458,7 +458,8 @@ public static partial class Prefabs
         // Pushes the player away along its forward while its totem lives.
         var push = B("push_back", "DontOptimizeCombine");
         Box(push, new Vector3(2, 2, 2), true, new Vector3(0, 1, 0));
-        var totem = Obj("Totem", push, new Vector3(0, 0, -1.5f));
+        var totem = Obj("Totem", push, new Vector3(0, 0, -1.5f), "DestroyProp");
+        Body(totem, true, false);
         Box(totem, new Vector3(0.5f, 1.5f, 0.5f), false, new Vector3(0, 0.75f, 0));
         Art(totem, Mesh("totem"));
         var totemLiving = Add<LivingBase>(totem, l => { l.maxHealth = 5; l.health = 5; l.destroyOnDeath = true; l.hitImpactType = PhysMat("stone"); });
