@@ -45,6 +45,7 @@ public static class Rig
         Body(p.rig, false, true).constraints = RigidbodyConstraints.FreezeRotation;
         Box(p.rig, new Vector3(0.3f, 0.1f, 0.3f), false, new Vector3(0, 0.05f, 0));
         p.bodyPhysics = Add<VRTK_BodyPhysics>(p.rig);
+        Add<IgnoreVoidClearer>(p.rig); // the void clearer puts the player back and leaves the rig alone
 
         p.headset = Obj("Headset", p.rig, new Vector3(0, 1.7f, 0), "MainCamera");
         Add<Camera>(p.headset);
