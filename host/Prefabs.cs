@@ -301,7 +301,7 @@ public static partial class Prefabs
         Body(corkGo, true, false);
         Add<ConfigurableJoint>(corkGo, j => j.connectedBody = go.GetComponent<Rigidbody>());
         var corkVrtk = Add<VRTK_InteractableObject>(corkGo, i => i.isGrabbable = true);
-        var anchor = Obj("CorkAnchor", go, new Vector3(0, 0.12f, 0));
+        var anchor = Obj("CorkAnchor", go, new Vector3(0, 0.12f, 0), "DontOptimizeCombine");
         var cork = Add<PotionCork>(corkGo, c => { c.vrtkObj = corkVrtk; c.soundPlop = Clip("plop"); c.corkAnchorPos = anchor.transform; });
         cork.potion = pot;
         pot.potiontype = type;

@@ -156,12 +156,12 @@ public static partial class Prefabs
         Art(plant, Mesh("killerplant"));
         Add<Animator>(plant);
         // The head follows a bone of the plant in position only, so it turns toward the player on its own.
-        var headBone = Obj("HeadBone", plant, new Vector3(0, 2, 0));
+        var headBone = Obj("HeadBone", plant, new Vector3(0, 2, 0), "DontOptimizeCombine");
         var headGo = Obj("Head", plantBlock, new Vector3(0, 2, 0));
-        var headShoot = Obj("ShootPos", headGo, new Vector3(0, 0, 0.5f));
+        var headShoot = Obj("ShootPos", headGo, new Vector3(0, 0, 0.5f), "DontOptimizeCombine");
         Add<LookAtPlayer>(headGo, l => l.distanceToBeginLooking = 20f);
         var head = Add<BossKillerplantHead>(headGo, h => { h.positionToFollow = headBone.transform; h.shootPos = headShoot.transform; h.spitParticles = Add<ParticleSystem>(Obj("Spit", headGo)); h.spitDamageObject = Get("projectile_spit"); h.soundSpitting = Clip("spit"); });
-        var potionPos = Enumerable.Range(0, 3).Select(i => Obj("PotionPos" + i, plantBlock, new Vector3(i - 1, 0.5f, -2)).transform).ToArray();
+        var potionPos = Enumerable.Range(0, 3).Select(i => Obj("PotionPos" + i, plantBlock, new Vector3(i - 1, 0.5f, -2), "DontOptimizeCombine").transform).ToArray();
         var upgradeTable = Obj("UpgradeTable", plantBlock, new Vector3(0, 0, -4));
         upgradeTable.SetActive(false);
         Add<BossKillerplant>(plant, k =>
@@ -191,11 +191,11 @@ public static partial class Prefabs
         Box(maggot, new Vector3(1.5f, 1, 3), false, new Vector3(0, 0.5f, 0));
         Box(maggot, new Vector3(2f, 1.5f, 3.5f), true, new Vector3(0, 0.5f, 0));
         Art(maggot);
-        var spit = Obj("SpitPos", maggot, new Vector3(0, 0.8f, 1.5f));
+        var spit = Obj("SpitPos", maggot, new Vector3(0, 0.8f, 1.5f), "DontOptimizeCombine");
         Add<BossMaggot>(maggot, m =>
         {
             m.maxHealth = 80; m.health = 80; m.touchDamage = 1; m.showHitSplashs = true; m.hitImpactType = PhysMat("flesh");
-            m.digUpPositions = Enumerable.Range(0, 4).Select(i => Obj("DigUp" + i, maggotBlock, new Vector3(i % 2 == 0 ? -3 : 3, 0, i < 2 ? -3 : 3)).transform).ToArray();
+            m.digUpPositions = Enumerable.Range(0, 4).Select(i => Obj("DigUp" + i, maggotBlock, new Vector3(i % 2 == 0 ? -3 : 3, 0, i < 2 ? -3 : 3), "DontOptimizeCombine").transform).ToArray();
             m.digParticles = Add<ParticleSystem>(Obj("Dig", maggot));
             m.bossAnimator = Add<Animator>(maggot);
             m.minDistanceFromPlayerOnDigUp = 3f;
@@ -369,7 +369,7 @@ public static partial class Prefabs
 
         var turret = Prop("turret", new Vector3(0.6f, 1, 0.6f));
         Body(turret, true, false);
-        Add<Turret>(turret, t => { t.spawnPoses = new[] { Vector3.forward, Vector3.right, Vector3.back, Vector3.left }.Select((d, i) => Obj("ShootPos" + i, turret, new Vector3(0, 0.5f, 0) + d * 0.5f)).ToArray(); t.shootIntervallInSecs = 3f; t.shootBullet = Get("projectile"); t.bulletSpeed = 3f; });
+        Add<Turret>(turret, t => { t.spawnPoses = new[] { Vector3.forward, Vector3.right, Vector3.back, Vector3.left }.Select((d, i) => Obj("ShootPos" + i, turret, new Vector3(0, 0.5f, 0) + d * 0.5f, "DontOptimizeCombine")).ToArray(); t.shootIntervallInSecs = 3f; t.shootBullet = Get("projectile"); t.bulletSpeed = 3f; });
 
         var icicle = B("icicle", "DontOptimizeCombine");
         Body(icicle, true, false);
@@ -517,7 +517,7 @@ public static partial class Prefabs
         Add<VRTK_InteractableObject>(lockGo, i => { i.isGrabbable = false; i.isUsable = true; });
         Add<LivingBase>(lockGo, l => { l.maxHealth = 1; l.health = 1; l.destroyOnDeath = true; l.invincible = !locked; });
         var lk = Add<Lock>(lockGo, l => { l.displayName = "LOCK"; l.displayDesc = "USE A KEY"; l.destroyParticles = Get("effect_destroy"); l.cantUnlockSound = Clip("locked"); l.unlockSound = Clip("unlock"); });
-        var parent = Obj("SpawnParent", chest, new Vector3(0, 0.6f, 0));
+        var parent = Obj("SpawnParent", chest, new Vector3(0, 0.6f, 0), "DontOptimizeCombine");
         var table = Add<DropTables>(chest, d => d.entries = DropTableEntries());
         Add<Chest>(chest, c => { c.maxHealth = 1; c.destroyOnDeath = false; c.spawnParent = parent.transform; c.openSound = Clip("chest_open"); c.correspondingLock = lk; c.dropTable = table; c.newItemParticles = Add<ParticleSystem>(Obj("NewItem", chest)); });
         return chest;
