@@ -493,7 +493,7 @@ public static partial class Prefabs
         return waves.Select(w => new BossEnemyWaves.WaveInfoEntry { possibilities = w.Select(Get).ToArray() }).ToArray();
     }
 
-    /// <summary>A chest (LivingBase) that opens when its lock dies; a locked one needs a key.</summary>
+    /// <summary>A chest (LivingBase) that opens on a hit; a locked one only once its lock dies (a key).</summary>
     /// <summary>A pressure plate under parent: the player (or a bullet or enemy) on it presses it and it notifies receivers.</summary>
     static void Plate(GameObject parent, params ButtonReceiver[] receivers)
     {
@@ -505,18 +505,22 @@ public static partial class Prefabs
 
     static GameObject ChestBlock(string id, bool locked)
     {
-        var chest = B(id, "DontOptimizeCombine");
+        var chest = B(id, "DestroyProp");
         Body(chest, true, false);
         Box(chest, new Vector3(1, 0.8f, 0.6f), false, new Vector3(0, 0.4f, 0)).sharedMaterial = PhysMat("wood");
         Art(chest, Mesh("chest"));
         Add<Animator>(chest);
-        var lockGo = Obj("Lock", chest, new Vector3(0, 0.5f, 0.35f));
-        Body(lockGo, true, false);
-        Box(lockGo, new Vector3(0.15f, 0.15f, 0.1f), false);
-        Art(lockGo, Mesh("lock"));
-        Add<VRTK_InteractableObject>(lockGo, i => { i.isGrabbable = false; i.isUsable = true; });
-        Add<LivingBase>(lockGo, l => { l.maxHealth = 1; l.health = 1; l.destroyOnDeath = true; l.invincible = !locked; });
-        var lk = Add<Lock>(lockGo, l => { l.displayName = "LOCK"; l.displayDesc = "USE A KEY"; l.destroyParticles = Get("effect_destroy"); l.cantUnlockSound = Clip("locked"); l.unlockSound = Clip("unlock"); });
+        Lock lk = null;
+        if (locked)
+        {
+            var lockGo = Obj("Lock", chest, new Vector3(0, 0.5f, 0.35f));
+            Body(lockGo, true, false);
+            Box(lockGo, new Vector3(0.15f, 0.15f, 0.1f), false);
+            Art(lockGo, Mesh("lock"));
+            Add<VRTK_InteractableObject>(lockGo, i => { i.isGrabbable = false; i.isUsable = true; });
+            Add<LivingBase>(lockGo, l => { l.maxHealth = 1; l.health = 1; l.destroyOnDeath = true; });
+            lk = Add<Lock>(lockGo, l => { l.displayName = "LOCK"; l.displayDesc = "USE A KEY"; l.destroyParticles = Get("effect_destroy"); l.cantUnlockSound = Clip("locked"); l.unlockSound = Clip("unlock"); });
+        }
         var parent = Obj("SpawnParent", chest, new Vector3(0, 0.6f, 0), "DontOptimizeCombine");
         var table = Add<DropTables>(chest, d => d.entries = DropTableEntries());
         Add<Chest>(chest, c => { c.maxHealth = 1; c.destroyOnDeath = false; c.spawnParent = parent.transform; c.openSound = Clip("chest_open"); c.correspondingLock = lk; c.dropTable = table; c.newItemParticles = Add<ParticleSystem>(Obj("NewItem", chest)); });

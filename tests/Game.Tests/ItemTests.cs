@@ -103,6 +103,22 @@ public class ItemTests
     }
 
     [Fact]
+    public void PlainChestOpensWhenHitWithTheSword()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var chest = Object.Instantiate(Prefabs.Get("block_chest"), new Vector3(0, 0, 2), Quaternion.identity);
+        host.Run("wait 0.5");
+        var before = Object.FindObjectsOfType<ItemBase>().ToList();
+        host.Run("hand R at block_chest(Clone)");
+        host.Run("swing R 0 0.8 0");
+        host.Run("wait 0.5");
+        Assert.Equal(1, GameHandler.instance.unlockHandler.ChestsOpened);
+        var spawned = Object.FindObjectsOfType<ItemBase>().Except(before).Single();
+        Assert.True(Vector3.Distance(spawned.transform.position, chest.transform.position) < 1f);
+    }
+
+    [Fact]
     public void ItemReleasedInASlotStaysInItAcrossANewFloor()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
