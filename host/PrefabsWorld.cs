@@ -263,6 +263,7 @@ public static partial class Prefabs
         Box(black, new Vector3(0.6f, 1.8f, 0.6f), false, new Vector3(0, 0.9f, 0));
         Add<LivingBase>(black, l => { l.maxHealth = 30; l.health = 30; l.showHitSplashs = true; l.destroyOnDeath = true; l.hitImpactType = PhysMat("flesh"); });
         var blackStand = Obj("Stand", black, new Vector3(1, 0, 0));
+        Box(blackStand, new Vector3(0.6f, 1f, 0.6f), true, new Vector3(0, 0.5f, 0));
         var blackPrice = Add<TextMesh>(Obj("Price", blackStand, new Vector3(0, 1.3f, 0)));
         var blackTable = Add<DropTables>(blackStand, d => d.entries = DropTableEntries());
         Add<BuyItem>(blackStand, b => { b.dropTable = blackTable; b.priceOfItem = blackPrice; b.buySound = Clip("buy"); b.useShopDiscount = false; b.isSecretShop = true; });

@@ -140,6 +140,23 @@ public class ProgressTests
     }
 
     [Fact]
+    public void TheBlackMarketSellsItsItemForCash()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var stand = Block("blackmarket", -6, -10).GetComponentInChildren<BuyItem>().gameObject;
+        host.Run("wait 0.1");
+        var item = stand.GetComponentInChildren<ItemBase>();
+        Console(host, "player cash 60");
+
+        TouchStand(host, stand);
+        host.Run("press L trigger");
+        host.Run("release L trigger");
+        Assert.Equal(60 - item.PriceInShop, GameHandler.instance.playerLiving.currentCash);
+        Assert.False(item.currentlyInShop);
+    }
+
+    [Fact]
     public void AStatisticPastItsThresholdUnlocksAtStartAndTheOpenCompendiumShowsItWhenPointedAt()
     {
         var data = TestHost.NewDataFolder();
