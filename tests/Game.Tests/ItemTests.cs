@@ -73,11 +73,19 @@ public class ItemTests
     }
 
     [Fact]
-    public void HealthPotionDrunkHealsAndAKeyOpensAChestThatSpawnsItsItem()
+    public void HealthPotionDrunkHealsAndAKeyOpensAChestThatSpawnsItsItemAPlainChestOpensOnAHit()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
         var player = GameHandler.instance.playerLiving;
+        var plain = Object.Instantiate(Prefabs.Get("block_chest"), new Vector3(2, 0, 2), Quaternion.identity);
+        host.Run("wait 0.5");
+        var items = Object.FindObjectsOfType<ItemBase>().ToList();
+        host.Run("hand R at block_chest(Clone)");
+        host.Run("swing R 0 0.8 0");
+        host.Run("wait 0.5");
+        Assert.Equal(1, GameHandler.instance.unlockHandler.ChestsOpened);
+        Assert.True(Vector3.Distance(Object.FindObjectsOfType<ItemBase>().Except(items).Single().transform.position, plain.transform.position) < 1f);
         Console(host, "player health 2", "spawn potion_health");
         host.Run("wait 1");
 
@@ -97,23 +105,7 @@ public class ItemTests
         Assert.Equal(0, player.currentKeys);
         Assert.True(chest.correspondingLock == null);
         Assert.True(chest != null);
-        Assert.Equal(1, GameHandler.instance.unlockHandler.ChestsOpened);
-        var spawned = Object.FindObjectsOfType<ItemBase>().Except(before).Single();
-        Assert.True(Vector3.Distance(spawned.transform.position, chest.transform.position) < 1f);
-    }
-
-    [Fact]
-    public void PlainChestOpensWhenHitWithTheSword()
-    {
-        var host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1");
-        var chest = Object.Instantiate(Prefabs.Get("block_chest"), new Vector3(0, 0, 2), Quaternion.identity);
-        host.Run("wait 0.5");
-        var before = Object.FindObjectsOfType<ItemBase>().ToList();
-        host.Run("hand R at block_chest(Clone)");
-        host.Run("swing R 0 0.8 0");
-        host.Run("wait 0.5");
-        Assert.Equal(1, GameHandler.instance.unlockHandler.ChestsOpened);
+        Assert.Equal(2, GameHandler.instance.unlockHandler.ChestsOpened);
         var spawned = Object.FindObjectsOfType<ItemBase>().Except(before).Single();
         Assert.True(Vector3.Distance(spawned.transform.position, chest.transform.position) < 1f);
     }

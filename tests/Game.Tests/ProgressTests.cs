@@ -117,7 +117,7 @@ public class ProgressTests
     }
 
     [Fact]
-    public void KillingTheShopkeeperFreesItemsAndRaisesPricesKillingTheBlackMarketKeeperRemovesItsStand()
+    public void KillingTheShopkeeperFreesItemsAndRaisesPricesTheBlackMarketSellsAndKillingItsKeeperRemovesItsStand()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
@@ -129,6 +129,14 @@ public class ProgressTests
         var blackStand = black.GetComponentInChildren<BuyItem>();
         var player = GameHandler.instance.playerLiving;
 
+        Console(host, "player cash 60");
+        var blackItem = blackStand.GetComponentInChildren<ItemBase>();
+        TouchStand(host, blackStand.gameObject);
+        host.Run("press L trigger");
+        host.Run("release L trigger");
+        Assert.Equal(60 - blackItem.PriceInShop, player.currentCash);
+        Assert.False(blackItem.currentlyInShop);
+
         keeper.GetComponent<LivingBase>().DoHit(player.gameObject, 100);
         black.GetComponent<LivingBase>().DoHit(player.gameObject, 100);
         host.Run("wait 0.1");
@@ -137,23 +145,6 @@ public class ProgressTests
         Assert.Equal(1.5f, player.shopPriceMultiplier);
         Assert.Equal(1, GameHandler.instance.unlockHandler.ShopkeepersKilled);
         Assert.True(blackStand == null);
-    }
-
-    [Fact]
-    public void TheBlackMarketSellsItsItemForCash()
-    {
-        var host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1");
-        var stand = Block("blackmarket", -6, -10).GetComponentInChildren<BuyItem>().gameObject;
-        host.Run("wait 0.1");
-        var item = stand.GetComponentInChildren<ItemBase>();
-        Console(host, "player cash 60");
-
-        TouchStand(host, stand);
-        host.Run("press L trigger");
-        host.Run("release L trigger");
-        Assert.Equal(60 - item.PriceInShop, GameHandler.instance.playerLiving.currentCash);
-        Assert.False(item.currentlyInShop);
     }
 
     [Fact]

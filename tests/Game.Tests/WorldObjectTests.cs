@@ -56,7 +56,7 @@ public class WorldObjectTests
     }
 
     [Fact]
-    public void WoodBarricadeBreaksAtTheFirstHit()
+    public void WoodBarricadeBreaksAtTheFirstHitAndAChandelierHitByTheSwordFallsHurtsThePlayerAndBreaksAPotNearIt()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
@@ -65,13 +65,7 @@ public class WorldObjectTests
         barricade.DoHit(GameHandler.instance.playerLiving.gameObject, GameHandler.instance.playerLiving.SwordDamage, ATTACKTYPE.SWORD);
         host.Run("wait 0.1");
         Assert.True(barricade == null);
-    }
 
-    [Fact]
-    public void ChandelierHitByTheSwordFallsHurtsThePlayerAndBreaksAPotNearIt()
-    {
-        var host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1");
         var chandelier = Place("chandelier", new Vector3(-8, 0, -8)).GetComponentInChildren<Chandelier>();
         var pot = Place("pot", new Vector3(-7, 0, -8));
         host.Run("move -8 0 -9");
