@@ -20,38 +20,7 @@ public class DropTables : MonoBehaviour
     /// </summary>
     public ItemBase GetDrop()
     {
-        if (entries == null)
-        {
-            return null;
-        }
-        float _total = 0f;
-        foreach (DropTableEntry _entry in entries)
-        {
-            if (_entry != null && _entry.item != null && _entry.weight > 0f)
-            {
-                _total += _entry.weight;
-            }
-        }
-        if (_total <= 0f)
-        {
-            return null;
-        }
-        float _r = Random.Range(0f, _total);
-        ItemBase _last = null;
-        foreach (DropTableEntry _entry in entries)
-        {
-            if (_entry == null || _entry.item == null || _entry.weight <= 0f)
-            {
-                continue;
-            }
-            _last = _entry.item;
-            _r -= _entry.weight;
-            if (_r < 0f)
-            {
-                return _entry.item;
-            }
-        }
-        // Only reached when the roll lands exactly on the total.
-        return _last;
+        DropTableEntry _entry = Util.GetWeighted(entries, _e => _e != null && _e.item != null ? _e.weight : 0f);
+        return _entry != null ? _entry.item : null;
     }
 }

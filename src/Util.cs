@@ -77,16 +77,25 @@ public static class Util
     /// </summary>
     public static ItemBase GetWeightedItemFromList(ItemBase[] items)
     {
-        if (items == null)
+        return GetWeighted(items, _item => _item != null ? _item.spawnProbability : 0f);
+    }
+
+    /// <summary>
+    /// Picks one element by weight; elements weighing zero or less are never picked. Returns null
+    /// for a null list or when no element weighs above zero.
+    /// </summary>
+    public static T GetWeighted<T>(T[] list, System.Func<T, float> weight) where T : class
+    {
+        if (list == null)
         {
             return null;
         }
         float _total = 0f;
-        foreach (ItemBase _item in items)
+        foreach (T _x in list)
         {
-            if (_item != null && _item.spawnProbability > 0f)
+            if (weight(_x) > 0f)
             {
-                _total += _item.spawnProbability;
+                _total += weight(_x);
             }
         }
         if (_total <= 0f)
@@ -94,18 +103,18 @@ public static class Util
             return null;
         }
         float _r = Random.Range(0f, _total);
-        ItemBase _last = null;
-        foreach (ItemBase _item in items)
+        T _last = null;
+        foreach (T _x in list)
         {
-            if (_item == null || _item.spawnProbability <= 0f)
+            if (weight(_x) <= 0f)
             {
                 continue;
             }
-            _last = _item;
-            _r -= _item.spawnProbability;
+            _last = _x;
+            _r -= weight(_x);
             if (_r < 0f)
             {
-                return _item;
+                return _x;
             }
         }
         // Only reached when the roll lands exactly on the total.
