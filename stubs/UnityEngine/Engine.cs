@@ -314,7 +314,6 @@ namespace UnityEngine
             _activeSceneIndex = index;
             _activeSceneName = entry.Name;
             Time._levelLoadTime = Time._time;
-            int first = _scene.Count;
             Loading = true;
             try
             {
@@ -324,21 +323,7 @@ namespace UnityEngine
             {
                 Loading = false;
             }
-            List<GameObject> built = new List<GameObject>(_scene);
-            foreach (GameObject g in built)
-            {
-                if (g._destroyed || !g._activeInHierarchy)
-                {
-                    continue;
-                }
-                foreach (Component c in g._components.ToArray())
-                {
-                    if (c is MonoBehaviour mb && !mb._destroyed && g._activeInHierarchy)
-                    {
-                        Activate(mb);
-                    }
-                }
-            }
+            ActivateAll(new List<GameObject>(_scene));
         }
 
         internal static void RequestLoad(int index)
@@ -1211,7 +1196,13 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (GameObject g in order)
+            ActivateAll(order);
+        }
+
+        // Wakes every live behaviour of the active objects, in order; one may deactivate a later one.
+        private static void ActivateAll(List<GameObject> objects)
+        {
+            foreach (GameObject g in objects)
             {
                 if (g._destroyed || !g._activeInHierarchy)
                 {
