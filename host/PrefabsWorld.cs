@@ -496,7 +496,6 @@ public static partial class Prefabs
         return waves.Select(w => new BossEnemyWaves.WaveInfoEntry { possibilities = w.Select(Get).ToArray() }).ToArray();
     }
 
-    /// <summary>A chest (LivingBase) that opens on a hit; a locked one only once its lock dies (a key).</summary>
     /// <summary>A pressure plate under parent: the player (or a bullet or enemy) on it presses it and it notifies receivers.</summary>
     static void Plate(GameObject parent, params ButtonReceiver[] receivers)
     {
@@ -506,6 +505,7 @@ public static partial class Prefabs
         Add<ButtonActivator>(plate, b => b.receivers = receivers);
     }
 
+    /// <summary>A chest (LivingBase) that opens on a hit; a locked one only once its lock dies (a key).</summary>
     static GameObject ChestBlock(string id, bool locked)
     {
         var chest = B(id, "DestroyProp");
