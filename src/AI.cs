@@ -68,9 +68,6 @@ public abstract class AI : MonoBehaviour
         if (enemyBase == null)
         {
             enemyBase = GetComponent<EnemyBase>();
-            // The death handler is only subscribed when enemyBase is found here; an enemyBase
-            // assigned in the inspector never gets it.
-            enemyBase.DeathEvent += EnemyBase_DeathEvent;
         }
         if (rigidb == null)
             rigidb = GetComponent<Rigidbody>();
@@ -91,6 +88,7 @@ public abstract class AI : MonoBehaviour
         // every frame.
         InitRecognition();
         enemyBase.HitEvent += OnHit;
+        enemyBase.DeathEvent += EnemyBase_DeathEvent;
     }
 
     public bool IsStunned()
@@ -150,6 +148,7 @@ public abstract class AI : MonoBehaviour
     public virtual void OnDisable()
     {
         enemyBase.HitEvent -= OnHit;
+        enemyBase.DeathEvent -= EnemyBase_DeathEvent;
         if (GameHandler.instance.playerLiving)
             GameHandler.instance.playerLiving.HitEvent -= PlayerLiving_HitEvent;
         CancelInvoke();
