@@ -14,7 +14,7 @@ public class AI4WayShroom : AI
 
     public override void Start()
     {
-        base.Update();
+        base.Start();
         coll = GetComponent<Collider>();
         // The first shot is possible 1.5 seconds after spawn, regardless of timeBetweenShots.
         shootTimer = 1.5f;

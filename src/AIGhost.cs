@@ -20,7 +20,7 @@ public class AIGhost : AI
 
     public override void Start()
     {
-        base.Update();
+        base.Start();
         spawnPos = transform.position;
     }
 
