@@ -39,7 +39,7 @@ public class AIRandDirectionBud : AI
         {
             _shootTimer += Time.deltaTime;
             // The timer keeps counting while a volley is in progress, so a shootInterval shorter
-            // than the routine makes volleys overlap and share the same _projectiles list.
+            // than the routine makes volleys overlap; each keeps its own list.
             if (_shootTimer >= shootInterval)
             {
                 _shootTimer = 0;
@@ -52,6 +52,7 @@ public class AIRandDirectionBud : AI
     private IEnumerator ShootRoutine()
     {
         float _scale = 0.01f;
+        var _volley = new List<GameObject>();
 
         //spawn it:
         for (int i = 0; i < amountToShoot; i++)
@@ -66,14 +67,15 @@ public class AIRandDirectionBud : AI
             proj.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePosition;
             proj.transform.localScale = Vector3.one * _scale;
             _projectiles.Add(proj);
+            _volley.Add(proj);
         }
 
         // Projectiles ignore one another so the ring does not push itself apart. This is O(n²) in
         // amountToShoot.
-        foreach (var projA in _projectiles)
+        foreach (var projA in _volley)
         {
             var collA = projA.GetComponent<Collider>();
-            foreach (var projB in _projectiles)
+            foreach (var projB in _volley)
             {
                 if (projA != projB)
                 {
@@ -91,13 +93,14 @@ public class AIRandDirectionBud : AI
 
         while (_scale < 1)
         {
-            // Scale rises from 0.01 to 1 over timeToGrow seconds. The last step can overshoot 1,
-            // which is why it is clamped afterwards.
-            _scale += Time.deltaTime / timeToGrow;
+            // Scale rises from 0.01 to 1 over timeToGrow seconds; the last step is clamped to 1.
+            _scale = Mathf.Min(_scale + Time.deltaTime / timeToGrow, 1);
 
-            foreach (var proj in _projectiles)
+            foreach (var proj in _volley)
             {
-                proj.transform.localScale = Vector3.one * _scale;
+                // A held projectile that hit something is already gone.
+                if (proj != null)
+                    proj.transform.localScale = Vector3.one * _scale;
             }
 
             if (doAnimation)
@@ -125,8 +128,10 @@ public class AIRandDirectionBud : AI
             AudioManager.instance.PlayOneShotAt(transform.position, 1, 0.9f, 1.1f, shootSound, 1, 12);
         }
 
-        foreach (var proj in _projectiles)
+        foreach (var proj in _volley)
         {
+            if (proj == null)
+                continue;
             var rig = proj.GetComponent<Rigidbody>();
             rig.constraints = RigidbodyConstraints.None;
             rig.velocity = proj.transform.forward * shootSpeed;
@@ -138,9 +143,9 @@ public class AIRandDirectionBud : AI
             }
         }
 
-        // Cleared after launch so that death only kills projectiles that are still held in the
+        // Removed after launch so that death only kills projectiles that are still held in the
         // ring.
-        _projectiles.Clear();
+        _projectiles.RemoveAll(_volley.Contains);
 
         yield return new WaitForSeconds(0.25f);
 
