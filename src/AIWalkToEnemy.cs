@@ -143,9 +143,10 @@ public class AIWalkToEnemy : AI
         if (currentCornerIndex < navPath.corners.Length)
         {
             Vector3 goalPoint = navPath.corners[currentCornerIndex];
-            // Heights are flattened so that slopes do not stop a corner from counting as reached.
-            goalPoint.y = 0;
-            Vector3 currentPosition = new Vector3(transform.position.x, 0, transform.position.z);
+            // Heights are flattened to the enemy's own so that slopes do not stop a corner from
+            // counting as reached, and the move toward it stays level.
+            goalPoint.y = transform.position.y;
+            Vector3 currentPosition = transform.position;
             //next corner path?
             if (Vector3.Distance(goalPoint, currentPosition) < minDistanceToWaypointForNext)
             {
