@@ -79,10 +79,10 @@ public class AIHumanoidAttack : AIWalkToEnemy
             if (parryDoesBulletTime)
             {
                 GameHandler.instance.ActivateBulletTime(1.5f);
-                // With onlyDamageWhenParried, this one-second window is the only time the enemy
-                // can take damage.
-                _canDamageCounter = 1.0f;
             }
+            // With onlyDamageWhenParried, this one-second window is the only time the enemy
+            // can take damage.
+            _canDamageCounter = 1.0f;
 
             DisableSword();
         }
