@@ -44,12 +44,12 @@ public class BossKillerplant : EnemyBase
 
         killerHead._lookAtPlayer.enabled = false;
         killerHead.enabled = false;
-        invincible = true;
         // Kept near-invisible until the fight starts. Update also reapplies this scale every frame
         // until then.
         transform.localScale = Vector3.one * 0.001f;
 
         OpenLeaves();
+        invincible = true;
     }
 
     void BossActivator_Activated()
@@ -64,8 +64,8 @@ public class BossKillerplant : EnemyBase
     [ContextMenu("OPEN Leaves")]
     public void OpenLeaves()
     {
-        // This clears invincibility, so calling it from Start undoes the line above. Start still
-        // leaves the boss vulnerable before activation.
+        // This clears invincibility, so Start sets it again after calling it: the boss cannot be
+        // hurt before activation.
         invincible = false;
         animatorPlant.SetBool("closed", false);
         foreach (var la in leafAnimators) {
@@ -119,8 +119,11 @@ public class BossKillerplant : EnemyBase
         }
 
         if (!invincible) {
-            // Vector3.Angle is unsigned (0 to 180), so the yaw only covers half a turn.
+            // Vector3.Angle is unsigned (0 to 180), so the yaw is turned negative when the player
+            // is on the boss's positive-x side.
             float angle = Vector3.Angle(Vector3.forward, transform.position - GameHandler.instance.playerLiving.transform.position);
+            if (GameHandler.instance.playerLiving.transform.position.x > transform.position.x)
+                angle = -angle;
             transform.rotation = Quaternion.Euler(0, angle, 0);
         }
     }
