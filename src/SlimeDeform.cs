@@ -17,9 +17,7 @@ public class SlimeDeform : MonoBehaviour
 
     private void SlimeDeform_HitEvent(HitEventInfos infos, int dmg)
     {
-        // The direction is normalized but left in world space, while the position below is
-        // converted to local space.
-        Vector3 localHitDir = infos.hitVelocity.normalized;
+        Vector3 localHitDir = transform.InverseTransformDirection(infos.hitVelocity.normalized);
         Vector3 localHitPos = transform.InverseTransformPoint(infos.contactPos);
         _thisMat.SetVector("_HitDirection", new Vector4(localHitDir.x, localHitDir.y, localHitDir.z, 0f));
         _thisMat.SetVector("_HitPosition", new Vector4(localHitPos.x, localHitPos.y, localHitPos.z, 0f));
