@@ -52,7 +52,7 @@ public class RagdollCreator : MonoBehaviour {
             baseObj.transform.parent = _ragdollBaseObject.transform;      //Set base parent to empty object to avoid unity joint error: "connectedbody and body cannot reference each other"
 
             foreach (ConnectorInfo ci in connectors) {
-                if (ci == null) continue;
+                if (ci == null || ci.connector == null) continue;
                 if (ci.connector.transform.parent != null) {
                     ci.connector.transform.parent = _ragdollBaseObject.transform;
                 }
