@@ -92,4 +92,102 @@ public class EnemyTests
         Assert.Equal(3, player.health); // ticks at 0, 0.75 and 1.5 s, one each whatever the fire's damage
         Assert.DoesNotContain(TestHost.Screen(), l => l.Contains("BURNING"));
     }
+
+    [Fact]
+    public void AiWalksLevelOnARaisedFloorStopsAtDeathOverlapsVolleysTakesParriesAndTheKillerPlantTurnsToEitherSide()
+    {
+        // A walker on a floor at height 5 comes at full speed, and with disableOnDeath its AI stops when it dies.
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var player = GameHandler.instance.playerLiving;
+        host.Run("key C");
+        host.Run("type spawn enemy_walker");
+        host.Run("key C");
+        var walker = Object.FindObjectOfType<AIWalkToEnemy>();
+        var floor = Kit.Obj("RaisedFloor", (Transform)null, new Vector3(0, 4.5f, 0), null, "Ground");
+        Kit.Box(floor, new Vector3(10, 1, 10));
+        walker.transform.position = new Vector3(0, 5.1f, 4);
+        host.Run("move 0 5 0");
+        host.Run("wait 1.2");
+        Assert.True(walker.transform.position.z < 2.5f); // 1.5 units a second; 1 at most when heading for height 0
+        walker.disableOnDeath = true;
+        var enemy = walker.GetComponent<EnemyBase>();
+        enemy.destroyOnDeath = false;
+        enemy.DoHit(player.gameObject, 20);
+        Assert.False(walker.enabled);
+
+        // Volleys that overlap (a shot every second, half a second between single shots) each
+        // launch their own projectiles, also when the player has walked into one still held.
+        host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        host.Run("key C");
+        host.Run("type spawn enemy_bud");
+        host.Run("key C");
+        var bud = Object.FindObjectOfType<AIRandDirectionBud>();
+        bud.shootInterval = 1f;
+        bud.delayBetweenSingleProjectileShoot = 0.5f;
+        bud.shootOffset = new Vector3(0, 0.5f, 0);
+        host.Run("wait 1");
+        var first = Object.FindObjectsOfType<BulletBase>();
+        Assert.Equal(4, first.Length);
+        host.Run("move 0 0 0.4");
+        host.Run("wait 3.5");
+        Assert.Contains(first, b => b == null);
+        Assert.All(first, b => Assert.True(b == null || b.GetComponent<Rigidbody>().constraints == RigidbodyConstraints.None));
+
+        // A humanoid that only takes damage when parried can be hurt after a parry without bullet time.
+        host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1.5");
+        host.Run("key C");
+        host.Run("type spawn enemy_humanoid");
+        host.Run("key C");
+        var human = Object.FindObjectOfType<AIHumanoidAttack>();
+        human.onlyDamageWhenParried = true;
+        human.parryDoesBulletTime = false;
+        host.Run("wait 0.5");
+        human.EnableSword(); // the attack animation's event
+        host.Run("hand R at EnemySword");
+        host.Run("swing R 0 0.6 0");
+        host.Run("swing R 0 -0.6 0");
+        host.Run("wait 0.1");
+        Assert.True(human.animo.GetBool("parried"));
+        host.Run("hand R at enemy_humanoid(Clone)");
+        host.Run("swing R 0 0.8 0");
+        host.Run("swing R 0 -0.4 0");
+        Assert.Equal(20 - 5, human.GetComponent<EnemyBase>().health);
+
+        // A turned slime's dent points along the hit in its own space.
+        host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1.5");
+        host.Run("key C");
+        host.Run("type spawn enemy_slime");
+        host.Run("key C");
+        host.Run("wait 0.3");
+        var slime = Object.FindObjectOfType<SlimeDeform>();
+        var dent = Vector3.zero;
+        slime.GetComponent<EnemyBase>().HitEvent += (infos, dmg) => dent = Quaternion.Inverse(slime.transform.rotation) * infos.hitVelocity.normalized;
+        host.Run("hand R at enemy_slime(Clone)");
+        host.Run("swing R -0.6 0 0");
+        host.Run("swing R 0.6 0 0");
+        Assert.NotEqual(Vector3.zero, dent);
+        Assert.True(Vector3.Distance(dent, slime.GetComponent<MeshRenderer>().material.GetVector("_HitDirection")) < 0.01f);
+
+        // Job 8: the killer plant keeps facing along the line from the player on both sides of it.
+        host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        host.Run("key C");
+        host.Run("type generator test_od boss2");
+        host.Run("key C");
+        host.Run("wait 0.5");
+        var plant = Object.FindObjectOfType<BossKillerplant>();
+        var p = plant.transform.position;
+        host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move {0} 0 {1}", p.x, p.z + 2));
+        host.Run("wait 4");
+        foreach (var side in new[] { -2.5f, 2.5f })
+        {
+            host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "move {0} 0 {1}", p.x + side, p.z));
+            host.Run("wait 0.1");
+            Assert.True(Vector3.Dot(plant.transform.forward, new Vector3(-side, 0, 0).normalized) > 0.9f);
+        }
+    }
 }
