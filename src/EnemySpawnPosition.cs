@@ -75,9 +75,9 @@ public class EnemySpawnPosition : MonoBehaviour
                 }
             }
             
-            // Rolls run _finalAmount times amount; each roll uses i as the chance, so values of 1
+            // Rolls run _finalAmount times; each roll uses i as the chance, so values of 1
             // or more always pass while a fractional last one may not.
-            for (float i = _finalAmount * amount; i > 0.01f; i--)
+            for (float i = _finalAmount; i > 0.01f; i--)
             {
                 if (Util.IsValid(i))
                 {
