@@ -50,6 +50,7 @@ public class EffectHandler : MonoBehaviour
         //all good applying:
         _effectActive = _effect;
         _effectDmg = _dmg;
+        _effectGO = null; //the last effect's object may still be fading out
 
         /* EFFECT SPECIFICS */
         //SELECT TYPE OF EFFECT:
@@ -74,9 +75,10 @@ public class EffectHandler : MonoBehaviour
         }
 
 
-        // Attack types other than poison or fire apply nothing.
+        // Attack types other than poison or fire apply nothing and leave no effect active.
         if (_effectGO == null) //no effect has been matched
         {
+            _effectActive = ATTACKTYPE.UNDEFINED;
             return;
         }
 
