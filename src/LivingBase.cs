@@ -131,11 +131,11 @@ public class LivingBase : MonoBehaviour
             if (boxMode)
             {
                 // Both casts start 0.025 above the pivot so they do not begin inside the floor.
-                _isGrounded = Physics.BoxCast(transform.position + new Vector3(0, 0.025f, 0), new Vector3(boxExtends, 0.0125f, boxExtends), Vector3.down, Quaternion.identity, checkDistance, ~LayerMask.NameToLayer("Ground"));
+                _isGrounded = Physics.BoxCast(transform.position + new Vector3(0, 0.025f, 0), new Vector3(boxExtends, 0.0125f, boxExtends), Vector3.down, Quaternion.identity, checkDistance, LayerMask.GetMask("Ground"));
             }
             else
             {
-                _isGrounded = Physics.Raycast(transform.position + new Vector3(0, 0.025f, 0), Vector3.down, checkDistance, ~LayerMask.NameToLayer("Ground"));
+                _isGrounded = Physics.Raycast(transform.position + new Vector3(0, 0.025f, 0), Vector3.down, checkDistance, LayerMask.GetMask("Ground"));
             }
 
             return _isGrounded;
@@ -321,6 +321,7 @@ public class LivingBase : MonoBehaviour
     {
         // Health is set to -1 before the handlers run, so listeners see the creature as dead.
         health = -1;
+        _killed = true; //also when called directly, so a later hit does not run the death again
         if (DeathEvent != null) DeathEvent();
 
         //Disable Animations
@@ -445,8 +446,8 @@ public class LivingBase : MonoBehaviour
 
     public void SetInvincibleFor(float time)
     {
-        // This only holds when etherealHealth is negative. Otherwise the call has no effect.
-        if (health > RealHealth)
+        // A longer hit cooldown already running is kept.
+        if (hitCooldownTimer < time)
         {
             hitCooldownTimer = time;
         }

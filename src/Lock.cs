@@ -16,7 +16,7 @@ public class Lock : ItemBase
             GameHandler.instance.playerLiving.currentKeys--;
             Instantiate(destroyParticles, transform.position, Quaternion.identity);
             GameHandler.instance.unlockHandler.LocksOpened += 1;
-            // Calling OnDeath directly skips the hit path, so _killed is not set by this call.
+            // Calling OnDeath directly skips the hit path; OnDeath sets _killed itself.
             GetComponent<LivingBase>().OnDeath(null);
             AudioManager.instance.PlayOneShotAt(transform.position, 1, 0.9f, 1.1f, unlockSound, priorityMode: 2);
         }
