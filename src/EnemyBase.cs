@@ -82,8 +82,8 @@ public class EnemyBase : LivingBase
         }
         AddAllMeshRenderers();
 
-        // This subscribes on every enable with no matching unsubscribe here, so each
-        // disable/enable cycle adds another handler and another flash per hit.
+        // Removed first, so a disable/enable cycle does not add a second handler.
+        HitEvent -= EnemyBase_HitEvent;
         HitEvent += EnemyBase_HitEvent;
     }
 
@@ -213,9 +213,8 @@ public class EnemyBase : LivingBase
 
         //Rotate instantly on hit to hit position (if alive)
         if (rotateOnHitToHitPosition && RealHealth > 0) {
-            // With rotation on, the yaw is set to angle + 90, e.g. a 30 degree hit turns the enemy
-            // to 120 degrees world yaw.
-            transform.eulerAngles = new Vector3(transform.eulerAngles.x, _angle + 90, transform.eulerAngles.z);
+            // With rotation on, the enemy turns to face where the hit came from, against its velocity.
+            transform.eulerAngles = new Vector3(transform.eulerAngles.x, Quaternion.LookRotation(-_hitVelocity).eulerAngles.y, transform.eulerAngles.z);
         }
     }
 
@@ -269,8 +268,9 @@ public class EnemyBase : LivingBase
 
         if (Util.IsPlayerTag(other.gameObject.tag)) {
             PlayerLiving pl = other.gameObject.GetComponent<PlayerLiving>();
-            // pl is null if the collider tagged as player has no PlayerLiving.
-            OnHitPlayer(pl);
+            // pl is null if the collider tagged as player has no PlayerLiving; such a collider is skipped.
+            if (pl != null)
+                OnHitPlayer(pl);
         }
     }
 
