@@ -64,12 +64,12 @@ public class DropTable : MonoBehaviour
                 // Equal values always give min.
                 int _spawnAmount = Random.Range(_drop.minAmount, _drop.maxAmount); //maxAmount is exclusive
 
-                // One offset for the whole entry, so every copy lands on the same spot.
-                Vector3 _randomSpawnOffset = new Vector3(
-                    Random.Range(-_drop.randSpawnOffsetBetweenObjs.x, _drop.randSpawnOffsetBetweenObjs.x),
-                    Random.Range(-_drop.randSpawnOffsetBetweenObjs.y, _drop.randSpawnOffsetBetweenObjs.y),
-                    Random.Range(-_drop.randSpawnOffsetBetweenObjs.z, _drop.randSpawnOffsetBetweenObjs.z));
                 for (int i = 0; i < _spawnAmount; i++) {
+                    // One offset for each copy, so the copies are spread apart.
+                    Vector3 _randomSpawnOffset = new Vector3(
+                        Random.Range(-_drop.randSpawnOffsetBetweenObjs.x, _drop.randSpawnOffsetBetweenObjs.x),
+                        Random.Range(-_drop.randSpawnOffsetBetweenObjs.y, _drop.randSpawnOffsetBetweenObjs.y),
+                        Random.Range(-_drop.randSpawnOffsetBetweenObjs.z, _drop.randSpawnOffsetBetweenObjs.z));
                     GameObject spawned = Instantiate(_drop.objsToDrop[Random.Range(0, _drop.objsToDrop.Length)], transform.position + dropOffset + _randomSpawnOffset, Quaternion.identity);
                     // Registered so the drops are removed once the floor is complete.
                     GameHandler.instance.killAfterFloorComplete.Add(spawned);
