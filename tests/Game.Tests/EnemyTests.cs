@@ -40,6 +40,48 @@ public class EnemyTests
         Assert.Equal(6, GameHandler.instance.playerLiving.health);
         Assert.Empty(GameHandler.instance.globalEnemyList);
         Assert.Equal(1f, Time.timeScale);
+
+        // A spawn position set to two enemies spawns two once the player is near.
+        var esp = Object.Instantiate(Prefabs.Get("enemy_spawn_position"), new Vector3(0, 0, 4), Quaternion.identity).GetComponent<EnemySpawnPosition>();
+        esp.amount = 2;
+        esp.objToSpawn = Prefabs.Get("enemy_walker");
+        host.Run("wait 2.5");
+        var two = esp.GetComponentsInChildren<EnemyBase>();
+        Assert.Equal(2, two.Length);
+
+        // One, killed outright and kept, dies and counts once however it is hit after; the other
+        // turns to face a hit from behind it.
+        two[1].destroyOnDeath = false;
+        two[1].OnDeath(null);
+        two[1].DoHit(GameHandler.instance.playerLiving.gameObject, 1);
+        Assert.Equal(1, GameHandler.instance.playerLiving.currentKills);
+        two[0].rotateOnHitToHitPosition = true;
+        two[0].triggerHit = "hit";
+        var p0 = two[0].transform.position;
+        host.Run(string.Format(System.Globalization.CultureInfo.InvariantCulture, "hand R {0} {1} {2}", p0.x, p0.y + 0.3f, p0.z + 0.9f));
+        host.Run("swing R 0 0 -0.8");
+        Assert.Equal(5, two[0].health);
+        Assert.True(two[0].transform.forward.z > 0.9f); // it faced the player at -z before
+
+        // A player-tagged collider with no PlayerLiving touching a walker raises no error.
+        var logs = new System.Collections.Generic.List<string>();
+        var log = Engine.Log;
+        Engine.Log = logs.Add;
+        var tagged = new GameObject("PlayerTagged");
+        tagged.tag = "Player";
+        tagged.AddComponent<BoxCollider>();
+        tagged.transform.position = two[0].transform.position + Vector3.up * 0.3f;
+        host.Run("wait 0.1");
+        Engine.Log = log;
+        Assert.DoesNotContain(logs, l => l.Contains("Exception"));
+
+        // A hit on the humanoid's helmet keeps the same blow off its body for a moment.
+        var humanoid = Object.Instantiate(Prefabs.Get("enemy_humanoid"), new Vector3(2, 0, 3), Quaternion.identity).GetComponent<HumanBase>();
+        host.Run("wait 0.1");
+        var sword = GameObject.Find("PlayerSword");
+        humanoid.GetComponentInChildren<ArmorPiece>().DoHit(sword, 5);
+        Assert.Equal(0f, humanoid.DoHit(sword, 5));
+        Assert.Equal(20, humanoid.health);
     }
 
     [Fact]
@@ -85,11 +127,15 @@ public class EnemyTests
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
         var player = GameHandler.instance.playerLiving;
+        player.ApplyEffect(ATTACKTYPE.LIGHTING, 4, 2f); // no status effect of its own, and it blocks none
         player.ApplyEffect(ATTACKTYPE.FIRE, 4, 2f);
         host.Run("wait 0.1");
         Assert.Contains(TestHost.Screen(), l => l.Contains("BURNING"));
         host.Run("wait 3");
         Assert.Equal(3, player.health); // ticks at 0, 0.75 and 1.5 s, one each whatever the fire's damage
         Assert.DoesNotContain(TestHost.Screen(), l => l.Contains("BURNING"));
+        player.ApplyEffect(ATTACKTYPE.LIGHTING, 4, 2f); // while the fire's flames still fade out
+        host.Run("wait 2");
+        Assert.Equal(3, player.health);
     }
 }
