@@ -103,6 +103,8 @@ public class ArrowPullback : MonoBehaviour
         isGrabbing = true;
 
         _configJoint = transform.parent.GetComponent<ConfigurableJoint>();
+        if (_configJoint == null)
+            return;
         JointDrive x = _configJoint.angularXDrive;
         JointDrive yz = _configJoint.angularYZDrive;
         // Zero drives let the bow rotate freely to follow the drawing hand.

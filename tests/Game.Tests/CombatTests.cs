@@ -117,10 +117,17 @@ public class CombatTests
     [Fact]
     public void TheHandHoldingTheBowCannotTakeTheString()
     {
-        var (host, _) = ReadyBow();
+        var (host, target) = ReadyBow();
         host.Run("hand R 0 1 -4.55");
         host.Run("press L trigger");
         Assert.False(Object.FindObjectOfType<ArrowPullback>().isGrabbing);
+
+        // The free hand can, on a bow without a joint too.
+        host.Run("release L trigger");
+        var bow = Object.FindObjectOfType<BowBase>();
+        Object.DestroyImmediate(bow.GetComponent<ConfigurableJoint>());
+        Shoot(host, 0.3f);
+        Assert.Equal(1000 - bow.arrowDamage, target.health);
     }
 
     /// <summary>The trigger on the free left hand brings the knife into it; the hand then rests for the throw.</summary>
