@@ -169,7 +169,7 @@ public class ItemThrowingKnife : MonoBehaviour
 					float d = Vector3.Distance(_c2.transform.position, transform.position);
 					if (d < dist)
 					{
-						_homingTarget = _c2.GetComponent<EnemyBase>();
+						_homingTarget = _e;
 						dist = d;
 					}
 				}
@@ -349,6 +349,7 @@ public class ItemThrowingKnife : MonoBehaviour
 		{
 			if (_living != null) _living.DeathEvent -= E_DeathEvent;
 		}
+		_eventSubscriptions.Clear();
 	}
 	#endregion
 
@@ -482,6 +483,7 @@ public class ItemThrowingKnife : MonoBehaviour
 	public void MoveTowardsHand(Vector3 goalPos)
 	{  
 		DestroyKnifeDecoys();
+		_homingTarget = null;
 		_rb.drag = 0.2f;
 		_rb.constraints = RigidbodyConstraints.None;
 		_stuckTo = null;

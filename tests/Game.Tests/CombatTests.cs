@@ -175,4 +175,17 @@ public class CombatTests
         Throw(host);
         Assert.Equal(2, Object.FindObjectsOfType<ItemThrowingKnife>().Count(k => k.GetComponent<Rigidbody>().velocity.z > 2.5f));
     }
+
+    [Fact]
+    public void AHomingKnifeThrownWideTurnsIntoAHelmetedEnemy()
+    {
+        var (host, humanoid) = StartWith("enemy_humanoid");
+        host.Run("type applyupgrade HOMING_KNIVES");
+        // Thrown at head height and wide: the helmet (a child collider) is nearer than the body.
+        foreach (var c in new[] { "hand L 0 2 0", "press L trigger", "wait 0.3", "release L trigger", "wait 0.3", "swing L 0.4 0 0", "swing L 0.4 0 0", "press L grip", "release L grip", "wait 0.3" })
+        {
+            host.Run(c);
+        }
+        Assert.Equal(20 - GameHandler.instance.playerLiving.KnifeDamage, humanoid.health);
+    }
 }
