@@ -39,6 +39,8 @@ public class PlayerHitEffect : MonoBehaviour
         _red = _val;
         if (_val)
         {
+            // A running flash would fade the steady red and switch it off.
+            StopAllCoroutines();
             vignetteSettings.color = Color.red;
             postProcessing.vignette.enabled = true;
             vignetteSettings.opacity = 1;

@@ -188,4 +188,20 @@ public class CombatTests
         }
         Assert.Equal(20 - GameHandler.instance.playerLiving.KnifeDamage, humanoid.health);
     }
+
+    [Fact]
+    public void TheDeadPlayersRedVignetteStaysWhileTheFatalHitsFlashWouldFade()
+    {
+        var (host, _) = StartWith("enemy_walker");
+        host.Run("type player health 1");
+        var player = GameHandler.instance.playerLiving;
+        var vignette = player.playerHitEffect.postProcessing.vignette;
+        for (int i = 0; i < 50 && player.health > 0; i++)
+        {
+            host.Run("wait 0.1");
+        }
+        host.Run("wait 4.5"); // 0.45 s at the death's 0.1 time scale: past the flash's 0.4 s hold
+        Assert.True(vignette.enabled);
+        Assert.Equal(1f, vignette.settings.opacity);
+    }
 }
