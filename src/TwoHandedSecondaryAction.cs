@@ -8,7 +8,7 @@ using VRTK.SecondaryControllerGrabActions;
 public class TwoHandedSecondaryAction : VRTK_BaseGrabAction
 {
     ConfigurableJoint configurableJoint;
-    float _ungrabTimer;
+    float _ungrabTimer = 0.5f;
 
     Rigidbody rb;
     float oldMass;
@@ -64,15 +64,17 @@ public class TwoHandedSecondaryAction : VRTK_BaseGrabAction
     public override void ResetAction()
     {
         base.ResetAction();
-        // Assumes ProcessUpdate already found the joint; without it this throws.
-        configurableJoint.connectedBody.transform.rotation = Quaternion.identity;
+        // The joint is only known once ProcessUpdate has found it; before that nothing was turned.
+        if (configurableJoint)
+            configurableJoint.connectedBody.transform.rotation = Quaternion.identity;
         rb.mass = oldMass;
     }
 
     public override void OnDropAction()
     {
         base.OnDropAction();
-        configurableJoint.connectedBody.transform.rotation = Quaternion.identity;
+        if (configurableJoint)
+            configurableJoint.connectedBody.transform.rotation = Quaternion.identity;
         rb.mass = oldMass;
     }
 }
