@@ -326,7 +326,7 @@ public class PlayerLiving : LivingBase
             
             throwingKnife.MoveTowardsHand(_activeHand.transform.position);
             float fDif = Vector3.Distance(throwingKnife.transform.position, _activeHand.transform.position);
-            GameHandler.instance.DoHapticPulseTick(e.controllerReference, Mathf.Min(1, 15 - (fDif / 15)));
+            GameHandler.instance.DoHapticPulseTick(e.controllerReference, Mathf.Min(1, (15 - fDif) / 15));
             // The catch radius grows with the knife's speed times the frame time. Without that, a
             // fast knife could skip past a fixed 0.125 radius between two frames and never count
             // as arrived.
@@ -417,7 +417,7 @@ public class PlayerLiving : LivingBase
             GameHandler.instance.ActivateBulletTime(5);
         if (GameHandler.instance.activeUpgrades.ContainsKey(ITEM_UPGRADES.MASK_OF_GREED))
         {
-            int cnt = UnityEngine.Random.Range(2, 3) * GameHandler.instance.GetUpgradeAmount(ITEM_UPGRADES.MASK_OF_GREED);
+            int cnt = UnityEngine.Random.Range(2, 4) * GameHandler.instance.GetUpgradeAmount(ITEM_UPGRADES.MASK_OF_GREED);
             for (int j = 0; j < cnt; j++)
             {
                 var go = Instantiate(GameHandler.instance.coinPrefab, GameHandler.instance.playerHeadset.position, Quaternion.identity).GetComponent<Rigidbody>();
@@ -447,6 +447,7 @@ public class PlayerLiving : LivingBase
                 if (spawnPoint == null)
                 {
                     Debug.LogError("Could not find SpawnEntranceDungeon object! It is needed to Teleport the player to the correct location!");
+                    break;
                 }
                 GameHandler.instance.TeleportTo(spawnPoint.transform.position);
                 BossDoor.CLOSED_FOREVER = false;

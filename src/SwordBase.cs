@@ -357,6 +357,7 @@ public class SwordBase : WeaponBase
             if (_timesUsed > maxUses && maxUses > 0)
             {
                 Destroy(this.gameObject);
+                if (_enemyHitParticlesInstance) Destroy(_enemyHitParticlesInstance.gameObject);
             }
 
             OnHitEntity(collision, dmgDone, living);
