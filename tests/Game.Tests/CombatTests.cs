@@ -117,10 +117,17 @@ public class CombatTests
     [Fact]
     public void TheHandHoldingTheBowCannotTakeTheString()
     {
-        var (host, _) = ReadyBow();
+        var (host, target) = ReadyBow();
         host.Run("hand R 0 1 -4.55");
         host.Run("press L trigger");
         Assert.False(Object.FindObjectOfType<ArrowPullback>().isGrabbing);
+
+        // The free hand can, on a bow without a joint too.
+        host.Run("release L trigger");
+        var bow = Object.FindObjectOfType<BowBase>();
+        Object.DestroyImmediate(bow.GetComponent<ConfigurableJoint>());
+        Shoot(host, 0.3f);
+        Assert.Equal(1000 - bow.arrowDamage, target.health);
     }
 
     /// <summary>The trigger on the free left hand brings the knife into it; the hand then rests for the throw.</summary>
@@ -167,5 +174,34 @@ public class CombatTests
         host.Run("type applyupgrade DOUBLE_KNIVES");
         Throw(host);
         Assert.Equal(2, Object.FindObjectsOfType<ItemThrowingKnife>().Count(k => k.GetComponent<Rigidbody>().velocity.z > 2.5f));
+    }
+
+    [Fact]
+    public void AHomingKnifeThrownWideTurnsIntoAHelmetedEnemy()
+    {
+        var (host, humanoid) = StartWith("enemy_humanoid");
+        host.Run("type applyupgrade HOMING_KNIVES");
+        // Thrown at head height and wide: the helmet (a child collider) is nearer than the body.
+        foreach (var c in new[] { "hand L 0 2 0", "press L trigger", "wait 0.3", "release L trigger", "wait 0.3", "swing L 0.4 0 0", "swing L 0.4 0 0", "press L grip", "release L grip", "wait 0.3" })
+        {
+            host.Run(c);
+        }
+        Assert.Equal(20 - GameHandler.instance.playerLiving.KnifeDamage, humanoid.health);
+    }
+
+    [Fact]
+    public void TheDeadPlayersRedVignetteStaysWhileTheFatalHitsFlashWouldFade()
+    {
+        var (host, _) = StartWith("enemy_walker");
+        host.Run("type player health 1");
+        var player = GameHandler.instance.playerLiving;
+        var vignette = player.playerHitEffect.postProcessing.vignette;
+        for (int i = 0; i < 50 && player.health > 0; i++)
+        {
+            host.Run("wait 0.1");
+        }
+        host.Run("wait 4.5"); // 0.45 s at the death's 0.1 time scale: past the flash's 0.4 s hold
+        Assert.True(vignette.enabled);
+        Assert.Equal(1f, vignette.settings.opacity);
     }
 }
