@@ -244,8 +244,8 @@ public class IngameConsole : MonoBehaviour
     {
         string _command_lower = _command.ToLower();
         _command_lower = Regex.Replace(_command_lower, @"\s+", " ");
-        // Missing parts are not checked, so a command with too few words throws when indexing.
-        string[] _parts = _command_lower.Split(' ');
+        // Two spaces pad the words, so a missing option or value reads as empty instead of throwing.
+        string[] _parts = (_command_lower + "  ").Split(' ');
 
         if(_parts[0] == "applyupgrade")
         {
@@ -383,7 +383,8 @@ public class IngameConsole : MonoBehaviour
                     }
                     return;
                 case "teleportshop":
-                    Shopkeeper shopkeeper = GameHandler.instance.currentWorldGenerator.GetComponentInChildren<Shopkeeper>();
+                    // No floor is generated yet in the home base, so there is no generator to search.
+                    Shopkeeper shopkeeper = GameHandler.instance.currentWorldGenerator != null ? GameHandler.instance.currentWorldGenerator.GetComponentInChildren<Shopkeeper>() : null;
                     if (shopkeeper != null)
                     {
                         // Lands one unit in front of the shopkeeper.

@@ -34,6 +34,12 @@ public class ConsoleTests
         host.Run("type applyupgrade golden_heart");
         Assert.Equal(22, player.maxHealth);
 
+        // A bare prefix is refused, and the home base has no shop to teleport to; the console takes each next command.
+        host.Run("type player");
+        Assert.Equal("[label] ERROR: COULD NOT PARSE COMMAND!", Message());
+        host.Run("type debug teleportshop");
+        Assert.Equal("[label] Could not teleport to shop room (not found)", Message());
+
         host.Run("type teleport home");
         Assert.Equal("[label] ERROR: COULD NOT PARSE COMMAND!", Message());
     }
