@@ -19,6 +19,7 @@ public class BuyItem : MonoBehaviour
     Rigidbody _spawnedRigidb;
 
     VRTK_ControllerEvents _controllerEvents;
+    LivingBase _shopkeeper;
 
     // Use this for initialization
     void Start()
@@ -34,7 +35,8 @@ public class BuyItem : MonoBehaviour
             {
                 // Listens to the nearest shopkeeper's death. A normal stand with no shopkeeper
                 // removes itself.
-                _shkHandlers.OrderBy(x => Vector3.Distance(this.transform.position, x.transform.position)).ElementAt(0).transform.parent.GetComponent<LivingBase>().DeathEvent += Shopkeeper_DeathEvent;
+                _shopkeeper = _shkHandlers.OrderBy(x => Vector3.Distance(this.transform.position, x.transform.position)).ElementAt(0).transform.parent.GetComponent<LivingBase>();
+                _shopkeeper.DeathEvent += Shopkeeper_DeathEvent;
             }
             else
             {
@@ -131,7 +133,8 @@ public class BuyItem : MonoBehaviour
             GameHandler.instance.itemHighlightInfo.itemHighlightInfoBuyItem.gameObject.SetActive(false);
             AudioManager.instance.PlayOneShotAt(this.transform.position, 1, 0.9f, 1.1f, buySound);
 
-            // Removing this component also unsubscribes from the trigger through OnDestroy.
+            // Removing this component also unsubscribes from the trigger and the shopkeeper's death
+            // through OnDestroy.
             Destroy(this);
         }
     }
@@ -140,6 +143,9 @@ public class BuyItem : MonoBehaviour
     {
         if (_controllerEvents) {
             _controllerEvents.TriggerPressed -= ContrEvents_TriggerPressed;
+        }
+        if (_shopkeeper) {
+            _shopkeeper.DeathEvent -= Shopkeeper_DeathEvent;
         }
     }
 

@@ -124,6 +124,7 @@ public class ProgressTests
         var keeper = Block("shopkeeper", 6, -7);
         var stand = Block("shop_stand", 6, -10);
         var black = Block("blackmarket", -6, -10);
+        var bought = Block("shop_stand", 2, -10);
         host.Run("wait 0.1");
         var item = stand.GetComponentInChildren<ItemBase>();
         var blackStand = black.GetComponentInChildren<BuyItem>();
@@ -136,6 +137,12 @@ public class ProgressTests
         host.Run("release L trigger");
         Assert.Equal(60 - blackItem.PriceInShop, player.currentCash);
         Assert.False(blackItem.currentlyInShop);
+        // A stand already bought from plays its buy sound once: not again when the shopkeeper dies.
+        TouchStand(host, bought);
+        host.Run("press L trigger");
+        host.Run("release L trigger");
+        var sources = AudioManager.instance.GetComponentsInChildren<AudioSource>();
+        Assert.Single(sources, s => s.transform.position == bought.transform.position);
 
         keeper.GetComponent<LivingBase>().DoHit(player.gameObject, 100);
         black.GetComponent<LivingBase>().DoHit(player.gameObject, 100);
@@ -145,6 +152,8 @@ public class ProgressTests
         Assert.Equal(1.5f, player.shopPriceMultiplier);
         Assert.Equal(1, GameHandler.instance.unlockHandler.ShopkeepersKilled);
         Assert.True(blackStand == null);
+        sources = AudioManager.instance.GetComponentsInChildren<AudioSource>();
+        Assert.Single(sources, s => s.transform.position == bought.transform.position);
     }
 
     [Fact]
