@@ -31,11 +31,13 @@ public class IngameConsole : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.C))
+        // Letters typed into the console's text area reach Input too, so the hotkeys wait while it
+        // has the keyboard.
+        if (Input.GetKeyDown(KeyCode.C) && GUIUtility.keyboardControl == 0)
         {
             show = !show;
         }
-        if (Input.GetKeyDown(KeyCode.H))
+        if (Input.GetKeyDown(KeyCode.H) && GUIUtility.keyboardControl == 0)
         {
             showStreamInfos = !showStreamInfos;
             // Saved as 1 or 0 so the choice survives restarts.

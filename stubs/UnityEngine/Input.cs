@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: input fed by the host (Input, KeyCode), IMGUI drawn onto a text
-// screen (GUI, GUISkin, GUIStyle), Screen and TextMesh (UnityEngine).
+// screen (GUI, GUISkin, GUIStyle, GUIUtility), Screen and TextMesh (UnityEngine).
 using System;
 using System.Collections.Generic;
 
@@ -375,6 +375,12 @@ namespace UnityEngine
         {
             return string.Equals((a ?? "").Trim(), (b ?? "").Trim(), StringComparison.Ordinal);
         }
+    }
+
+    /// <summary>IMGUI focus: the host types into the text area without focusing it, so no control holds the keyboard.</summary>
+    public static class GUIUtility
+    {
+        public static int keyboardControl { get; set; }
     }
 
     /// <summary>3D text: keeps its text and color.</summary>
