@@ -270,6 +270,10 @@ public class Inventory : MonoBehaviour
         {
             slot.ClearSlot();
         }
+        foreach (UIPickupImage pickup in pickupsInInventory)
+        {
+            Destroy(pickup.gameObject);
+        }
         pickupsInInventory.Clear();
     }
 

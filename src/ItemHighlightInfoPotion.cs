@@ -43,8 +43,8 @@ public class ItemHighlightInfoPotion : MonoBehaviour
             ItemFood _food = (ItemFood)_i;
             bgPotionDuration.SetActive(false);
             iconPotion.sprite = _food.highlightInfoSprite;
-            // healAmount / 2 is shown, and the text is not re-enabled, so it may still be hidden
-            // from an earlier potion.
+            // healAmount / 2 is shown; the text is re-enabled, as an earlier potion may have hidden it.
+            textPotionValue.gameObject.SetActive(true);
             textPotionValue.text = "" + Mathf.RoundToInt(_food.healAmount / 2);
         }
 

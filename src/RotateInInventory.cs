@@ -24,6 +24,7 @@ public class RotateInInventory : MonoBehaviour
 	{
 		_rb = GetComponent<Rigidbody>();
 		_bi = GetComponent<BaseInteract>();
+		_startRot = transform.eulerAngles;
 		if (calcOffsetAutomatically)
 		{
 			CalcInventoryOffset();

@@ -67,7 +67,7 @@ public class Slot : MonoBehaviour
 		if ((bool)component && IsAllowedInSlot(component.gameObject) && !objInSlot && !DungeonMap.playerInDungeonMap && component.IsGrabbed())
 		{
 			// The ungrab listener is added on entering the trigger and removed on exit or on
-			// successful placement.
+			// release.
 			component.InteractableObjectUngrabbed += Interactobj_InteractableObjectUngrabbed;
 			if ((bool)_sprRend)
 			{
@@ -78,6 +78,9 @@ public class Slot : MonoBehaviour
 
 	private void Interactobj_InteractableObjectUngrabbed(object sender, InteractableObjectEventArgs e)
 	{
+		// Any release ends the grab that entered the trigger, placed or not, so a later release
+		// elsewhere cannot snap the item in.
+		((VRTK_InteractableObject)sender).InteractableObjectUngrabbed -= Interactobj_InteractableObjectUngrabbed;
 		if (base.gameObject.activeInHierarchy && !DungeonMap.playerInDungeonMap && (objInSlot == null))
 		{
 			Rigidbody component = ((VRTK_InteractableObject)sender).GetComponent<Rigidbody>();
@@ -109,7 +112,6 @@ public class Slot : MonoBehaviour
 					_sprRend.color = new Color(1f, 1f, 1f, 0.35f);
 				}
 				objInSlot = component.gameObject;
-				((VRTK_InteractableObject)sender).InteractableObjectUngrabbed -= Interactobj_InteractableObjectUngrabbed;
 			}
 		}
 	}
