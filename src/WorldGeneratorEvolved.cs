@@ -1079,6 +1079,12 @@ public class WorldGeneratorEvolved : MonoBehaviour
         {
             foreach (var corridorProp in corri.Item3)
             {
+                if (GetBuildingBlock(corridorProp.identifier) == null)
+                {
+                    print(corridorProp.identifier + " is missing its mapping in the room builder, skipping...");
+                    continue;
+                }
+
                 GameObject newExtra = Instantiate(GetBuildingBlock(corridorProp.identifier), transform);
                 newExtra.transform.position = corridorProp.pos + new Vector3(corri.Item1.x * 4, 0, corri.Item1.y * 4);
                 newExtra.transform.eulerAngles = corridorProp.rot;

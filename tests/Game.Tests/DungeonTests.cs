@@ -6,11 +6,12 @@ using Xunit;
 
 public class DungeonTests
 {
-    /// <summary>Home base start, walk into the dungeon entrance, press the trigger on the dungeon map.</summary>
-    static Commands EnterDungeon()
+    /// <summary>Home base start, walk into the dungeon entrance, press the trigger on the dungeon map (setUp changes the first floor's generator before).</summary>
+    static Commands EnterDungeon(System.Action<WorldGeneratorEvolved> setUp = null)
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
+        setUp?.Invoke(GameHandler.instance.worldGenOvergrown);
         host.Run("move 0 0 8");
         host.Run("wait 3");
         host.Run("press R trigger");
@@ -45,7 +46,8 @@ public class DungeonTests
     [Fact]
     public void DungeonEntranceGeneratesAConnectedFloorWithThePlayerAtTheEntrance()
     {
-        EnterDungeon();
+        // The corridor variators' crates have no building block here: they are skipped, the floor still builds.
+        EnterDungeon(w => w.buildingBlocks = w.buildingBlocks.Where(b => b.identifier != "crate").ToArray());
         var gh = GameHandler.instance;
         Assert.Same(gh.worldGenOvergrown, gh.currentWorldGenerator);
         var world = gh.currentWorldGenerator.GetWorld();
