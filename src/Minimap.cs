@@ -88,11 +88,11 @@ public class Minimap : MonoBehaviour
 
             // Spread over frames, yielding every fourth row, so one frame never copies the whole
             // texture.
-            for (int y = 0; y < _finalTex.width; y++)
+            for (int y = 0; y < _finalTex.height; y++)
             {
                 if (y % 4 == 0) { yield return null; } //To prevent lag spikes :D
 
-                for (int x = 0; x < _finalTex.height; x++)
+                for (int x = 0; x < _finalTex.width; x++)
                 {
                     // Seen pixels show at full colour, map-revealed (green) pixels at half
                     // brightness, and everything else stays transparent.
@@ -154,8 +154,8 @@ public class Minimap : MonoBehaviour
         gameObject.SetActive(true);
         _world = GameHandler.instance.currentWorldGenerator.GetWorld();
 
-        var xSize = _world.GetLength(1);
-        var zSize = _world.GetLength(0);
+        var xSize = _world.GetLength(0);
+        var zSize = _world.GetLength(1);
 
         // All three textures share one size, so pixel coordinates match across them.
         _minimapTex = new Texture2D(xSize * resolution, zSize * resolution);

@@ -109,7 +109,8 @@ public class DungeonTests
     [Fact]
     public void MinimapRevealsAroundThePlayerAfterAMoveAndEverythingAfterVision()
     {
-        var host = EnterDungeon();
+        // A floor wider than deep.
+        var host = EnterDungeon(w => w.generationDetails.worldSize = new Vector2Int(40, 30));
         var w = GameHandler.instance.currentWorldGenerator.GetWorld();
         bool Solid(int x, int z) => w[x, z].Item1.tileId != "empty" && w[x, z].Item1.tileId != "blocked";
         char Shown(List<string> map, int x, int z)
