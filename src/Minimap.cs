@@ -113,7 +113,9 @@ public class Minimap : MonoBehaviour
 
             _finalTex.Apply();
 
-            // Building a new sprite each pass lets the image pick up the rewritten texture.
+            // Building a new sprite each pass lets the image pick up the rewritten texture; the
+            // last one is destroyed.
+            Destroy(minimapImg.sprite);
             minimapImg.sprite = Sprite.Create(_finalTex, new Rect(0.0f, 0.0f, _minimapTex.width, _minimapTex.height), new Vector2(0.5f, 0.5f));
 
             float worldSizeX = 160f;
