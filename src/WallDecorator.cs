@@ -93,10 +93,9 @@ public class WallDecorator : MonoBehaviour
                         
 
                         var _randVector = Util.RandVector(-_wallInfo.maxDistancesFromMiddle, _wallInfo.maxDistancesFromMiddle);
-                        // The offset is taken from the wall's world position but assigned as a
-                        // local position, so it works unrotated only while the wall has no
-                        // rotation or scale.
-                        var _finalVector = _middlePoint - _trans.transform.position + _wallInfo.offset + _randVector;
+                        // The middle is taken back into the wall's local space, where the offset
+                        // and the random spread are given too.
+                        var _finalVector = _trans.InverseTransformPoint(_middlePoint) + _wallInfo.offset + _randVector;
                         _baseObj.transform.localPosition = _finalVector;
                         // Uses the wall's yaw so the ornament faces the same way as the wall.
                         _baseObj.transform.rotation = Quaternion.Euler(_baseObj.transform.eulerAngles.x, _trans.eulerAngles.y + _wallInfo.extraYRotation, _baseObj.transform.eulerAngles.z);
@@ -105,15 +104,14 @@ public class WallDecorator : MonoBehaviour
 
                         if (_wallInfo.checkCollisions)
                         {
-                            // The ornament's own child colliders are checked too, and triggers are
-                            // left out; only its root collider is skipped.
+                            // Triggers are left out, and the ornament's own colliders are skipped.
                             var _collidersToCheckWith = _baseObj.GetComponentsInChildren<Collider>().Where(x => !x.isTrigger).ToList();
                             _collidersToCheckWith.AddRange(_colliders);
                             var _createdCollider = _baseObj.GetComponent<Collider>();
 
                             foreach (var _col in _collidersToCheckWith)
                             {
-                                if (_col == _createdCollider)
+                                if (_col != null && _col.transform.IsChildOf(_baseObj.transform))
                                 {
                                     continue;
                                 }

@@ -121,10 +121,9 @@ public class WallPlacer : MonoBehaviour
                         // the middle.
                         Vector3 randomOffset = Util.RandVector(-_wallEntry.maxDistancesFromMiddle, _wallEntry.maxDistancesFromMiddle);
 
-                        // Middle minus wall position is a world-space difference, yet it is
-                        // assigned as a local position, so it stays correct only for unrotated,
-                        // unscaled walls.
-                        Vector3 posOnWall = middleOfWall - _transformOnWall.transform.position + _wallEntry.offset + randomOffset;
+                        // The middle is taken back into the wall's local space, where the offset
+                        // and the jitter are given too.
+                        Vector3 posOnWall = _transformOnWall.InverseTransformPoint(middleOfWall) + _wallEntry.offset + randomOffset;
                         decoToSpawn.transform.localPosition = posOnWall;
                         // Keeps the prefab's own X and Z tilt and faces the deco along the wall's
                         // Y rotation plus extraYRotation.

@@ -65,6 +65,29 @@ public class DungeonTests
         Assert.NotEmpty(Object.FindObjectsOfType<EnemySpawnPosition>());
         Assert.Contains(Engine.SceneObjects, g => g.name.StartsWith("block_grass"));
         Assert.NotNull(gh.minimap._finalTex);
+
+        // A wall piece whose mesh starts at its pivot, turned a quarter: the torch and an ornament with a
+        // collider of its own on a child both sit at the wall's middle.
+        var wge = gh.currentWorldGenerator;
+        var mesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(4, 0, 0), new Vector3(4, 4, 0), new Vector3(0, 4, 0) } };
+        var wall = new GameObject("wall piece") { layer = LayerMask.NameToLayer("Static") };
+        wall.AddComponent<MeshFilter>().sharedMesh = mesh;
+        wall.transform.SetParent(wge.transform);
+        wall.transform.position = new Vector3(200, 0, 200);
+        wall.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var ornament = new GameObject("ornament", typeof(BoxCollider));
+        new GameObject("part", typeof(BoxCollider)).transform.SetParent(ornament.transform, false);
+        var decorator = wge.GetComponent<WallDecorator>();
+        decorator.wallsToConsiderDuringGen = new[] { mesh };
+        decorator.decorationInfos = new[] { new WallDecorator.WallInfo { possibleDecos = new[] { ornament }, amountPerWall = 1, needsFlag = "", checkCollisions = true } };
+        decorator.Decorate(wge);
+        var torches = wge.GetComponent<WallPlacer>().placeEntries[0].wallEntries[0];
+        torches.wallMeshes = new[] { mesh };
+        torches.offset = torches.maxDistancesFromMiddle = Vector3.zero;
+        wge.GetComponent<WallPlacer>().Place(wge);
+        Assert.Equal(2, wall.transform.childCount);
+        foreach (Transform t in wall.transform)
+            Assert.True(Vector3.Distance(t.position, wall.transform.TransformPoint(2, 2, 0)) < 0.01f, t.name + " at " + t.position);
     }
 
     [Fact]
