@@ -196,6 +196,11 @@ public class CeilingDecorator : MonoBehaviour
                                         Random.Range(0, _decorationInfo.vegetationObjects.Length)], _t);
                             }
 
+                            if (_obj == null)
+                            {
+                                continue;
+                            }
+
                             _obj.transform.position = _proposedPos;
                             // Yaw is snapped to a random quarter turn and then offset by extraRot.
                             _obj.transform.rotation = Quaternion.Euler

@@ -122,6 +122,10 @@ public class Vegetater : MonoBehaviour
                                 {
                                     _baseObj = Instantiate(_vegetateInfo.vegetationObjects[Random.Range(0, _vegetateInfo.vegetationObjects.Length)], _trans);
                                 }
+                                if (_baseObj == null)
+                                {
+                                    continue;
+                                }
                                 // A tiny random height offset keeps overlapping flat plants from
                                 // fighting for depth.
                                 _baseObj.transform.position = _proposedPos + new Vector3(0, GetRandEpsilon(), 0);

@@ -90,7 +90,10 @@ public class WallDecorator : MonoBehaviour
                         {
                             _baseObj = Instantiate(_wallInfo.possibleDecos[Random.Range(0, _wallInfo.possibleDecos.Length)], _trans);
                         }
-                        
+                        if (_baseObj == null)
+                        {
+                            continue;
+                        }
 
                         var _randVector = Util.RandVector(-_wallInfo.maxDistancesFromMiddle, _wallInfo.maxDistancesFromMiddle);
                         // The middle is taken back into the wall's local space, where the offset
