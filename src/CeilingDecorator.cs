@@ -124,7 +124,6 @@ public class CeilingDecorator : MonoBehaviour
 
                 if (Util.IsValid(_decorationInfo.amountPer4Tile))
                 {
-                    _goodPos = true;
                     // Scales the amount down by up to the randomness fraction but never below one;
                     // e.g. 4 with randomness 0.5 gives 2 to 4.
                     _amount = Mathf.Max(1, Mathf.RoundToInt(_decorationInfo.amountPer4Tile *
@@ -132,6 +131,7 @@ public class CeilingDecorator : MonoBehaviour
                                                                 1 - _decorationInfo.randomness, 1)));
                     for (int i = 0; i < _amount; i++)
                     {
+                        _goodPos = true;
                         Vector3 _proposedPos =
                             GetNewProposedPosition(_middleWorldPos, _decorationInfo.minDistFromCenter,
                                 _decorationInfo.maxDistFromCenter);
