@@ -931,7 +931,7 @@ public class WorldGeneratorEvolved : MonoBehaviour
                     genericHintString = string.Join("#", currentTile.Item2.roomFlags);
 
                 if (currentTile.Item1.extraFlags != null)
-                    genericHintString += string.Join("#", currentTile.Item1.extraFlags);
+                    genericHintString += (genericHintString.Length > 0 ? "#" : "") + string.Join("#", currentTile.Item1.extraFlags);
 
                 if (currentTile.Item1.ground != "none")
                 {
