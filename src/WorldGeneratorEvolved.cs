@@ -1279,7 +1279,7 @@ public class WorldGeneratorEvolved : MonoBehaviour
 
     private float GetCeilHeight(int x, int y)
     {
-        if (y < 0 || x < 0 || x >= generationDetails.worldSize.x - 1 || y >= generationDetails.worldSize.y - 1)
+        if (y < 0 || x < 0 || x > generationDetails.worldSize.x - 1 || y > generationDetails.worldSize.y - 1)
             return -1;
         if (_world[x, y].Item2 == null)
             return generationDetails.corridorHeight;
@@ -1348,9 +1348,9 @@ public class WorldGeneratorEvolved : MonoBehaviour
 
     private bool IsTileAt(int x, int y, params string[] tiles)
     {
-        if (x - 1 < 0 || x > generationDetails.worldSize.x - 1)
+        if (x < 0 || x > generationDetails.worldSize.x - 1)
             return false;
-        if (y - 1 < 0 || y > generationDetails.worldSize.y - 1)
+        if (y < 0 || y > generationDetails.worldSize.y - 1)
             return false;
 
         foreach (var tile in tiles)
