@@ -931,7 +931,7 @@ public class WorldGeneratorEvolved : MonoBehaviour
                     genericHintString = string.Join("#", currentTile.Item2.roomFlags);
 
                 if (currentTile.Item1.extraFlags != null)
-                    genericHintString += string.Join("#", currentTile.Item1.extraFlags);
+                    genericHintString += (genericHintString.Length > 0 ? "#" : "") + string.Join("#", currentTile.Item1.extraFlags);
 
                 if (currentTile.Item1.ground != "none")
                 {
@@ -1079,6 +1079,12 @@ public class WorldGeneratorEvolved : MonoBehaviour
         {
             foreach (var corridorProp in corri.Item3)
             {
+                if (GetBuildingBlock(corridorProp.identifier) == null)
+                {
+                    print(corridorProp.identifier + " is missing its mapping in the room builder, skipping...");
+                    continue;
+                }
+
                 GameObject newExtra = Instantiate(GetBuildingBlock(corridorProp.identifier), transform);
                 newExtra.transform.position = corridorProp.pos + new Vector3(corri.Item1.x * 4, 0, corri.Item1.y * 4);
                 newExtra.transform.eulerAngles = corridorProp.rot;
@@ -1273,7 +1279,7 @@ public class WorldGeneratorEvolved : MonoBehaviour
 
     private float GetCeilHeight(int x, int y)
     {
-        if (y < 0 || x < 0 || x >= generationDetails.worldSize.x - 1 || y >= generationDetails.worldSize.y - 1)
+        if (y < 0 || x < 0 || x > generationDetails.worldSize.x - 1 || y > generationDetails.worldSize.y - 1)
             return -1;
         if (_world[x, y].Item2 == null)
             return generationDetails.corridorHeight;
@@ -1342,9 +1348,9 @@ public class WorldGeneratorEvolved : MonoBehaviour
 
     private bool IsTileAt(int x, int y, params string[] tiles)
     {
-        if (x - 1 < 0 || x > generationDetails.worldSize.x - 1)
+        if (x < 0 || x > generationDetails.worldSize.x - 1)
             return false;
-        if (y - 1 < 0 || y > generationDetails.worldSize.y - 1)
+        if (y < 0 || y > generationDetails.worldSize.y - 1)
             return false;
 
         foreach (var tile in tiles)

@@ -6,11 +6,12 @@ using Xunit;
 
 public class DungeonTests
 {
-    /// <summary>Home base start, walk into the dungeon entrance, press the trigger on the dungeon map.</summary>
-    static Commands EnterDungeon()
+    /// <summary>Home base start, walk into the dungeon entrance, press the trigger on the dungeon map (setUp changes the first floor's generator before).</summary>
+    static Commands EnterDungeon(System.Action<WorldGeneratorEvolved> setUp = null)
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
+        setUp?.Invoke(GameHandler.instance.worldGenOvergrown);
         host.Run("move 0 0 8");
         host.Run("wait 3");
         host.Run("press R trigger");
@@ -45,7 +46,8 @@ public class DungeonTests
     [Fact]
     public void DungeonEntranceGeneratesAConnectedFloorWithThePlayerAtTheEntrance()
     {
-        EnterDungeon();
+        // The corridor variators' crates have no building block here: they are skipped, the floor still builds.
+        EnterDungeon(w => w.buildingBlocks = w.buildingBlocks.Where(b => b.identifier != "crate").ToArray());
         var gh = GameHandler.instance;
         Assert.Same(gh.worldGenOvergrown, gh.currentWorldGenerator);
         var world = gh.currentWorldGenerator.GetWorld();
@@ -63,6 +65,29 @@ public class DungeonTests
         Assert.NotEmpty(Object.FindObjectsOfType<EnemySpawnPosition>());
         Assert.Contains(Engine.SceneObjects, g => g.name.StartsWith("block_grass"));
         Assert.NotNull(gh.minimap._finalTex);
+
+        // A wall piece whose mesh starts at its pivot, turned a quarter: the torch and an ornament with a
+        // collider of its own on a child both sit at the wall's middle.
+        var wge = gh.currentWorldGenerator;
+        var mesh = new Mesh { vertices = new[] { Vector3.zero, new Vector3(4, 0, 0), new Vector3(4, 4, 0), new Vector3(0, 4, 0) } };
+        var wall = new GameObject("wall piece") { layer = LayerMask.NameToLayer("Static") };
+        wall.AddComponent<MeshFilter>().sharedMesh = mesh;
+        wall.transform.SetParent(wge.transform);
+        wall.transform.position = new Vector3(200, 0, 200);
+        wall.transform.rotation = Quaternion.Euler(0, 90, 0);
+        var ornament = new GameObject("ornament", typeof(BoxCollider));
+        new GameObject("part", typeof(BoxCollider)).transform.SetParent(ornament.transform, false);
+        var decorator = wge.GetComponent<WallDecorator>();
+        decorator.wallsToConsiderDuringGen = new[] { mesh };
+        decorator.decorationInfos = new[] { new WallDecorator.WallInfo { possibleDecos = new[] { ornament }, amountPerWall = 1, needsFlag = "", checkCollisions = true } };
+        decorator.Decorate(wge);
+        var torches = wge.GetComponent<WallPlacer>().placeEntries[0].wallEntries[0];
+        torches.wallMeshes = new[] { mesh };
+        torches.offset = torches.maxDistancesFromMiddle = Vector3.zero;
+        wge.GetComponent<WallPlacer>().Place(wge);
+        Assert.Equal(2, wall.transform.childCount);
+        foreach (Transform t in wall.transform)
+            Assert.True(Vector3.Distance(t.position, wall.transform.TransformPoint(2, 2, 0)) < 0.01f, t.name + " at " + t.position);
     }
 
     [Fact]
@@ -107,7 +132,8 @@ public class DungeonTests
     [Fact]
     public void MinimapRevealsAroundThePlayerAfterAMoveAndEverythingAfterVision()
     {
-        var host = EnterDungeon();
+        // A floor wider than deep.
+        var host = EnterDungeon(w => w.generationDetails.worldSize = new Vector2Int(40, 30));
         var w = GameHandler.instance.currentWorldGenerator.GetWorld();
         bool Solid(int x, int z) => w[x, z].Item1.tileId != "empty" && w[x, z].Item1.tileId != "blocked";
         char Shown(List<string> map, int x, int z)
