@@ -114,6 +114,7 @@ public class ModdingHandlerRooms : MonoBehaviour
     private bool _deletePressed;
     private bool extraObjectsToggled;
     private bool _enemyModeToggled;
+    private bool _controllerEventsAdded;
     private Vector3 objMouseOffset;
     public VRTK_UIPointer uiPointerVrtk;
     public (bool, Vector3, Vector3) lastSavedStateOfBuildingBlock;
@@ -284,8 +285,10 @@ public class ModdingHandlerRooms : MonoBehaviour
             }
         }
 
-        if (VR_MODE)
+        // Opening a file reruns this routine, so the controller handlers are added only once.
+        if (VR_MODE && !_controllerEventsAdded)
         {
+            _controllerEventsAdded = true;
             GameHandler.instance.rightControllerEvents.TriggerPressed += RightTriggerPressed;
             GameHandler.instance.rightControllerEvents.TriggerReleased += RightTriggerReleased;
             GameHandler.instance.leftControllerEvents.ButtonTwoPressed += LeftControllerEvents_StartMenuPressed;
@@ -484,8 +487,14 @@ public class ModdingHandlerRooms : MonoBehaviour
         }
         catch (IOException ex)
         {
-            Console.WriteLine("The file could not be read:");
-            Console.WriteLine(ex.Message);
+            Debug.LogError("The file could not be read: " + ex.Message);
+            return;
+        }
+
+        // A failed read or an empty file returns and a malformed one throws before this point, so
+        // the scene is cleared only after the file was read and parsed.
+        var _obj = JsonUtility.FromJson(r, typeof(RoomFile)) as RoomFile;
+        if (_obj == null) {
             return;
         }
 
@@ -493,9 +502,6 @@ public class ModdingHandlerRooms : MonoBehaviour
         {
             DestroyImmediate(ex.gameObject);
         }
-        // A failed read returns before this point, so the scene is cleared only after the file
-        // text was read.
-        var _obj = JsonUtility.FromJson(r, typeof(RoomFile)) as RoomFile;
 
         // An unknown theme leaves initFloor unchanged, so the room opens with the current floor's
         // generator.
@@ -804,8 +810,9 @@ public class ModdingHandlerRooms : MonoBehaviour
         }
         
 
-        // The rotate flag is cleared only when a tile is rotated. In extra-objects mode it stays
-        // set and is consumed by the object rotation further down.
+        // The rotate flag is cleared when a tile is rotated or nothing can be rotated. With an
+        // object held in extra-objects mode it stays set and is consumed by the object rotation
+        // further down.
         if (Input.GetKeyDown(KeyCode.R) || _rotatePressed)
         {
             if (currentSelectedTile != null && !extraObjectsToggled)
@@ -815,6 +822,10 @@ public class ModdingHandlerRooms : MonoBehaviour
                 // Keeps the tile rotation in the range 0 to 270 in steps of 90.
                 currentSelectedTile.rot %= 360;
                 SetupMap();
+            }
+            else if (!extraObjectsToggled || currentActiveObject == null)
+            {
+                _rotatePressed = false;
             }
         }
 
@@ -857,7 +868,8 @@ public class ModdingHandlerRooms : MonoBehaviour
             if (currentActiveObject != null)
             {
                 _deletePressed = false;
-                Destroy(currentActiveObject);
+                // Destroyed at once, so UpdateExtraObjects no longer finds it and writes it back.
+                DestroyImmediate(currentActiveObject);
                 UpdateExtraObjects();
                 currentActiveObject = null;
                 UpdateHierarchy();
@@ -974,7 +986,7 @@ public class ModdingHandlerRooms : MonoBehaviour
                     if (_obj.layer == LayerMask.NameToLayer("Ground") || _obj.layer == LayerMask.NameToLayer("Static"))
                     {
                         //will reset when the player enters placing mode
-                        _obj.layer = LayerMask.NameToLayer("IgnoreRaycast");
+                        _obj.layer = LayerMask.NameToLayer("Ignore Raycast");
                     }
 
                     _obj.transform.position = hit.point + objMouseOffset;

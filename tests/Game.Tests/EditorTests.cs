@@ -52,5 +52,27 @@ public class EditorTests
         Assert.Contains("[text] FlagsText: dark, water", screen);
         Assert.Contains("[text] ProbabilityValue: 40%", screen);
         Assert.Contains("[dropdown] RoomType: default (start, boss1, boss2, default, shop, challenge, unlock, secret, corridor_var_uniform, corridor_var_directional)", screen);
+
+        // An empty file opens nothing and leaves the room; a picked object deleted stays gone after a room rotation.
+        var empty = Path.Combine(data, "empty.room");
+        File.WriteAllText(empty, "");
+        TestHost.Answer(empty);
+        host.Run("click Open");
+        Assert.Equal("spikes", Object.FindObjectsOfType<ExtraObject>().Single().extraObjects.identifier);
+        foreach (var c in new[] { "click ExtraObjectsMode", "mouse 1140 720", "wait 0.1", "mouseclick 0", "key Delete", "click Rotate" })
+        {
+            host.Run(c);
+        }
+        Assert.Empty(Object.FindObjectsOfType<ExtraObject>());
+
+        // In VR, opening a file twice keeps one set of controller handlers: button two still turns on hand-move mode.
+        ModdingHandlerRooms.instance.VR_MODE = true;
+        foreach (var c in new[] { "click Open", "wait 1", "click Open", "wait 1", "click ExtraObjectsMode", "click ExtraObjectsMode", "choose Category DECO", "click crate", "hand R 2 1 2", "press R button2", "wait 0.1" })
+        {
+            TestHost.Answer(file);
+            host.Run(c);
+        }
+        Assert.Equal(new Vector3(2, 1, 2), ModdingHandlerRooms.instance.currentActiveObject.transform.position);
+
     }
 }
