@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -76,9 +77,8 @@ public class ButtonBuildingBlock : MonoBehaviour
                 marker.GetComponentInChildren<TextMeshPro>().text = Handler.currentActiveSelectObj.gameObject.name;
                 marker.transform.localPosition = Vector3.zero;
                 marker.transform.localScale = Vector3.one;
-                // Hashes the rooms handler's object name, not the tile object, and needs
-                // ModdingHandlerRooms.instance and its current object to be set.
-                byte[] hash = ModdingHandlerRooms.instance.md5.ComputeHash(Encoding.UTF8.GetBytes(ModdingHandlerRooms.instance.currentActiveObject.name));
+                // Hashes the held tile object's name; the tiles editor may have no rooms handler.
+                byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(Handler.currentActiveSelectObj.name));
                 // The first three hash bytes give a color that stays the same for a name, at 30%
                 // alpha.
                 Color markerColor = new Color(hash[0] / 255f, hash[1] / 255f, hash[2] / 255f, 0.3f);

@@ -1,6 +1,8 @@
 // Job 15: the room editor. A room edited, saved and opened again keeps its tiles, extra objects, enemies and probability.
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -74,5 +76,13 @@ public class EditorTests
         }
         Assert.Equal(new Vector3(2, 1, 2), ModdingHandlerRooms.instance.currentActiveObject.transform.position);
 
+        // With a tiles handler, a block with no mesh gets a marker colored from its own name.
+        host.Run("key Escape");
+        var tiles = new GameObject("TilesHandler").AddComponent<ModdingHandlerTiles>();
+        tiles.noMeshfilterObj = ModdingHandlerRooms.instance.noMeshfilterObj;
+        host.Run("choose Category ITEMS");
+        host.Run("click item_spawn");
+        var hash = MD5.HashData(Encoding.UTF8.GetBytes("item_spawn"));
+        Assert.Equal(new Color(hash[0] / 255f, hash[1] / 255f, hash[2] / 255f, 0.3f), tiles.currentActiveSelectObj.GetComponentInChildren<MeshRenderer>().material.color);
     }
 }
