@@ -26,9 +26,12 @@ public class ModCamRenderTexture : MonoBehaviour
             _w = Screen.width;
             _h = Screen.height;
 
-            // Release frees the old GPU memory before it is replaced.
+            // Release frees the old GPU memory and Destroy the old texture object before it is replaced.
             if (goalCam.targetTexture != null)
+            {
                 goalCam.targetTexture.Release();
+                Destroy(goalCam.targetTexture);
+            }
 
             // Sized to the image rect in pixels, not the screen; 24 is the depth buffer bit count.
             goalCam.targetTexture =new RenderTexture(Mathf.RoundToInt(_rawImg.rectTransform.rect.width), Mathf.RoundToInt(_rawImg.rectTransform.rect.height), 24);
