@@ -1,6 +1,8 @@
 // Job 15: the room editor. A room edited, saved and opened again keeps its tiles, extra objects, enemies and probability.
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -52,5 +54,35 @@ public class EditorTests
         Assert.Contains("[text] FlagsText: dark, water", screen);
         Assert.Contains("[text] ProbabilityValue: 40%", screen);
         Assert.Contains("[dropdown] RoomType: default (start, boss1, boss2, default, shop, challenge, unlock, secret, corridor_var_uniform, corridor_var_directional)", screen);
+
+        // An empty file opens nothing and leaves the room; a picked object deleted stays gone after a room rotation.
+        var empty = Path.Combine(data, "empty.room");
+        File.WriteAllText(empty, "");
+        TestHost.Answer(empty);
+        host.Run("click Open");
+        Assert.Equal("spikes", Object.FindObjectsOfType<ExtraObject>().Single().extraObjects.identifier);
+        foreach (var c in new[] { "click ExtraObjectsMode", "mouse 1140 720", "wait 0.1", "mouseclick 0", "key Delete", "click Rotate" })
+        {
+            host.Run(c);
+        }
+        Assert.Empty(Object.FindObjectsOfType<ExtraObject>());
+
+        // In VR, opening a file twice keeps one set of controller handlers: button two still turns on hand-move mode.
+        ModdingHandlerRooms.instance.VR_MODE = true;
+        foreach (var c in new[] { "click Open", "wait 1", "click Open", "wait 1", "click ExtraObjectsMode", "click ExtraObjectsMode", "choose Category DECO", "click crate", "hand R 2 1 2", "press R button2", "wait 0.1" })
+        {
+            TestHost.Answer(file);
+            host.Run(c);
+        }
+        Assert.Equal(new Vector3(2, 1, 2), ModdingHandlerRooms.instance.currentActiveObject.transform.position);
+
+        // With a tiles handler, a block with no mesh gets a marker colored from its own name.
+        host.Run("key Escape");
+        var tiles = new GameObject("TilesHandler").AddComponent<ModdingHandlerTiles>();
+        tiles.noMeshfilterObj = ModdingHandlerRooms.instance.noMeshfilterObj;
+        host.Run("choose Category ITEMS");
+        host.Run("click item_spawn");
+        var hash = MD5.HashData(Encoding.UTF8.GetBytes("item_spawn"));
+        Assert.Equal(new Color(hash[0] / 255f, hash[1] / 255f, hash[2] / 255f, 0.3f), tiles.currentActiveSelectObj.GetComponentInChildren<MeshRenderer>().material.color);
     }
 }
