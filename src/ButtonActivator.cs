@@ -20,8 +20,13 @@ public class ButtonActivator : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        // With pressOnce the flag is set by any collider, even one that is not counted below.
+        // With pressOnce the flag is set by the first counted collider only.
         if(pressedOnce)
+        {
+            return;
+        }
+
+        if (!Util.IsPlayerTag(other.tag) && other.tag != "Bullet" && other.tag != "Enemy")
         {
             return;
         }
@@ -29,11 +34,6 @@ public class ButtonActivator : MonoBehaviour
         if (pressOnce)
         {
             pressedOnce = true;
-        }
-
-        if (!Util.IsPlayerTag(other.tag) && other.tag != "Bullet" && other.tag != "Enemy")
-        {
-            return;
         }
         currentlyPressed++;
         // Only the transition from zero to one object presses the plate.

@@ -52,6 +52,11 @@ public class Chest : LivingBase
 			}
 			if(Util.IsValid(chance))
 			{
+				// The lock may stay behind, so its death must no longer reach the removed chest.
+				if(_lockLivingBase != null)
+				{
+					_lockLivingBase.DeathEvent -= Chest_DeathEvent;
+				}
 				Destroy(gameObject);
 			}
 		}

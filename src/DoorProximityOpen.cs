@@ -43,9 +43,9 @@ public class DoorProximityOpen : MonoBehaviour
 
     IEnumerator CloseDoor()
     {
-        // 359.9 after a left opening so the lerp goes up from 255 toward 360, not back through
-        // 105.
-        float goalRot = openLeft ? 359.9f : 0f;
+        // 359.9 while the door stands past 180 (a left opening) so the lerp goes up from 255
+        // toward 360, not back through 105; a door that never opened stays where it is.
+        float goalRot = transform.GetChild(0).localEulerAngles.y > 180f ? 359.9f : 0f;
         float currentY = transform.GetChild(0).localEulerAngles.y;
         while (Mathf.Abs(currentY - goalRot) > 2f)
         {

@@ -85,9 +85,9 @@ public class GrassCut : MonoBehaviour
 		// convert to position local to the object
 		Vector3 localPoint = transform.InverseTransformPoint(_closestPoint);
 		localPoint.y *= transform.localScale.y;
-		// return point based on relative position. Upper half in world space, lower half local
+		// the hit height, local and scaled like the cutoff, must lie on the uncut side of it
 
-		if (_closestPoint.y > _cutoff && _invertFactor > 0)
+		if (localPoint.y > _cutoff && _invertFactor > 0)
 			return false;
 
 		if (localPoint.y < _cutoff && _invertFactor < 0)
@@ -170,6 +170,7 @@ public class GrassCut : MonoBehaviour
 
 	void OnDisable()
 	{
+		_addedToList = false;
 		GameHandler.instance.grassCutUpdateList.Remove(this);
 	}
 

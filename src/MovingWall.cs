@@ -34,9 +34,12 @@ public class MovingWall : MonoBehaviour
         // first frames counts as its resting spot.
         yield return null;
 
-        // startPos is re-read on each enable, so a wall disabled mid-stroke takes its current
-        // offset position as the new rest.
-        startPos = transform.position;
+        // startPos is re-read on an enable only while the wall rests; a wall disabled mid-stroke
+        // keeps its rest and its counter, and resumes the stroke from there.
+        if (moveOutCounter <= 0)
+        {
+            startPos = transform.position;
+        }
 
         while (true)
         {

@@ -18,6 +18,9 @@ public class WorldObjectTests
         host.Run("wait 1");
         var player = GameHandler.instance.playerLiving;
         var plate = Place("pressure_plate", new Vector3(-6, 0, -8));
+        // A once-only plate, touched by a hand first: the hand does not use up its one press.
+        plate.GetComponentInChildren<ButtonActivator>().pressOnce = true;
+        host.Run("hand R at Plate");
         host.Run("wait 0.1");
         var gate = plate.GetComponentInChildren<ButtonReceiverKill>().livingBases.Single();
         host.Run("move -6 0 -8");
@@ -37,6 +40,26 @@ public class WorldObjectTests
         Assert.False(spikes.dmgCollider.enabled);
         Assert.Equal(health, player.health);
         Assert.Equal(-0.4f, spikes.transform.position.y, 3);
+
+        // A moving wall switched off and on mid-stroke keeps its rest and comes back to it.
+        host.Run("move 8 0 -2");
+        var wall = Place("moving_wall", new Vector3(8, 0, 2));
+        host.Run("wait 1.5");
+        wall.SetActive(false);
+        wall.SetActive(true);
+        host.Run("wait 4.3");
+        Assert.Equal(2f, wall.transform.position.z, 2);
+
+        // The old proximity door, locked: the player passing from its positive z side leaves it shut.
+        var door = Kit.Obj("ProximityDoor", (Transform)null, new Vector3(-12, 0, 8));
+        Kit.Obj("Leaf", door);
+        Kit.Box(door, new Vector3(2, 3, 2), true, new Vector3(0, 1.5f, 0));
+        Kit.Add<DoorProximityOpen>(door, d => d.correspondingLock = Kit.Add<Lock>(Kit.Obj("DoorLock")));
+        host.Run("move -12 0 8.5");
+        host.Run("wait 0.2");
+        host.Run("move -12 0 14");
+        host.Run("wait 0.3");
+        Assert.InRange(Quaternion.Angle(Quaternion.identity, door.transform.GetChild(0).localRotation), 0f, 1f);
     }
 
     [Fact]
@@ -77,6 +100,25 @@ public class WorldObjectTests
         Assert.True(chandelier.transform.position.y < 0.5f);
         Assert.Equal(5, GameHandler.instance.playerLiving.health);
         Assert.True(pot == null);
+
+        // Grass on a ledge 1 up is cut by the sword as grass on the ground is.
+        var grass = Place("grass", new Vector3(-8, 1, -10)).GetComponent<GrassCut>();
+        host.Run("wait 0.1");
+        host.Run("hand R at block_grass(Clone)");
+        host.Run("swing R 0 0.6 0");
+        host.Run("swing R 0 -0.6 0");
+        Assert.Contains(grass, GameHandler.instance.grassCutUpdateList);
+
+        // In New Game+ a locked chest may be gone at start; its lock, where it stays, opens nothing later.
+        GameHandler.instance.playerLiving.newGamePlusLevel = 4;
+        var chest = Place("chest_locked", new Vector3(-10, 0, -12));
+        var chestLock = chest.GetComponentInChildren<Lock>();
+        chestLock.transform.SetParent(null);
+        host.Run("wait 0.1");
+        Assert.True(chest == null);
+        chestLock.GetComponent<LivingBase>().DoHit(GameHandler.instance.playerLiving.gameObject, 1);
+        host.Run("wait 0.1");
+        Assert.Equal(0, GameHandler.instance.unlockHandler.ChestsOpened);
     }
 
     [Fact]
