@@ -29,7 +29,11 @@ public class SacrificeStatue : MonoBehaviour
 
         textInfo.SetActive(true);
         // Trigger events only count while the player is inside. OnTriggerExit removes these
-        // handlers.
+        // handlers; removing them first keeps a second player collider from adding them twice.
+        GameHandler.instance.leftControllerEvents.TriggerPressed -= TriggerPressed;
+        GameHandler.instance.rightControllerEvents.TriggerPressed -= TriggerPressed;
+        GameHandler.instance.leftControllerEvents.TriggerReleased -= TriggerReleased;
+        GameHandler.instance.rightControllerEvents.TriggerReleased -= TriggerReleased;
         GameHandler.instance.leftControllerEvents.TriggerPressed += TriggerPressed;
         GameHandler.instance.rightControllerEvents.TriggerPressed += TriggerPressed;
 

@@ -56,7 +56,9 @@ public class SpeechBubble : MonoBehaviour
     private void LivingToWatch_DeathEvent()
     {
         // Removing the collider stops further enter and exit events from reopening the bubble
-        // after death.
+        // after death; no exit comes then, so the trigger handlers are removed here.
+        GameHandler.instance.leftControllerEvents.TriggerPressed -= TriggerPressed;
+        GameHandler.instance.rightControllerEvents.TriggerPressed -= TriggerPressed;
         Destroy(GetComponent<SphereCollider>());
         StartCoroutine(RemoveSpeechbubble());
     }
@@ -92,7 +94,8 @@ public class SpeechBubble : MonoBehaviour
         {
             if(linearConfirmMode)
             {
-                StartCoroutine(PrintText(textsToPrint[_linearTextIndex]));
+                // Past the last text (all confirmed, no restart) the last one shows again.
+                StartCoroutine(PrintText(textsToPrint[Mathf.Min(_linearTextIndex, textsToPrint.Length - 1)]));
             }
             else
             {

@@ -167,4 +167,32 @@ public class ProgressTests
         Assert.Contains("[text] PickupName: LOCKED", TestHost.Screen());
         Assert.Contains("[text] PickupDesc: SPEND 500 COINS IN SHOPS", TestHost.Screen());
     }
+
+    [Fact]
+    public void ASacrificeTakesOneHealthForBothTriggersWhenTwoPlayerCollidersAreAtTheStatue()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        Object.Instantiate(Prefabs.Get("block_sacrifice_statue"), new Vector3(-6, 0, -8), Quaternion.identity);
+        Kit.Box(Kit.Obj("HeadCollider", GameHandler.instance.playerLiving.gameObject, null, "Player"), new Vector3(0.2f, 0.2f, 0.2f), true);
+        foreach (var l in new[] { "move -5.2 0 -8", "wait 0.2", "press L trigger", "wait 0.1", "press R trigger", "wait 0.1" })
+        {
+            host.Run(l);
+        }
+        Assert.Equal(5, GameHandler.instance.playerLiving.health);
+    }
+
+    [Fact]
+    public void TheGuidesLinearBubbleWithoutRestartShowsItsLastTextAgainOnASecondVisit()
+    {
+        var host = TestHost.Start(TestHost.NewDataFolder());
+        host.Run("wait 1");
+        var bubble = Kit.FindAny("GuideBubble").GetComponent<SpeechBubble>();
+        bubble.restartLinearAfterLeave = false;
+        foreach (var l in new[] { "move 2 0 5", "wait 2", "press R trigger", "release R trigger", "wait 2", "press R trigger", "release R trigger", "wait 0.5", "move 2 0 12", "wait 0.5", "move 2 0 5", "wait 2" })
+        {
+            host.Run(l);
+        }
+        Assert.Equal("BRING BACK ANCIENT COINS FOR THE SHOPS.", bubble.textMesh.text);
+    }
 }
