@@ -68,11 +68,12 @@ public class DoorPropRoomActivator : MonoBehaviour
         {
             return;
         }
+        // Counted inside even while force-closed, so the last death can open the door for them.
+        playerInside = true;
         if(forceClosed)
         {
             return;
         }
-        playerInside = true;
         if(amountTillEnable > 0)
         {
             return;

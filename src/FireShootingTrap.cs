@@ -29,8 +29,9 @@ public class FireShootingTrap : MonoBehaviour
         {
             audioSource.Play();
         }
-        else
+        else if (continuousShoot)
         {
+            // A cycling trap's routine fades its sound out and stops it itself.
             audioSource.Stop();
         }
     }

@@ -45,7 +45,9 @@ public class Spikes : MonoBehaviour
             // player.
             if (GameHandler.instance.playerLiving == null || Vector3.Distance(GameHandler.instance.playerLiving.transform.position, transform.position) < 15)
             {
-                yield return new WaitForSeconds(stayUpTime);
+                // Spikes that start lowered begin with the down phase.
+                if (up)
+                    yield return new WaitForSeconds(stayUpTime);
                 //down
                 StartCoroutine(DoMovement(true));
                 if (AudioManager.instance != null)
@@ -58,6 +60,7 @@ public class Spikes : MonoBehaviour
                 yield return new WaitForSeconds(stayDownTime);
                 //up
                 StartCoroutine(DoMovement(false));
+                up = true;
                 if (AudioManager.instance != null)
                     AudioManager.instance.PlayOneShotAt(transform.position, 1, 0.9f, 1.1f, soundSpikesUp, 0, 8);
 
