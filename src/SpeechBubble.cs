@@ -84,8 +84,11 @@ public class SpeechBubble : MonoBehaviour
         StartCoroutine(PopOutText());
 
         // Trigger handlers stay subscribed only while the player is inside; exit removes them.
+        // Removing them first keeps a second player collider from adding them twice.
         if(linearConfirmMode)
         {
+            GameHandler.instance.leftControllerEvents.TriggerPressed -= TriggerPressed;
+            GameHandler.instance.rightControllerEvents.TriggerPressed -= TriggerPressed;
             GameHandler.instance.leftControllerEvents.TriggerPressed += TriggerPressed;
             GameHandler.instance.rightControllerEvents.TriggerPressed += TriggerPressed;
         }

@@ -183,13 +183,22 @@ public class ProgressTests
     }
 
     [Fact]
-    public void TheGuidesLinearBubbleWithoutRestartShowsItsLastTextAgainOnASecondVisit()
+    public void TheGuidesLinearBubbleTakesOnePressATextWithTwoPlayerCollidersAndWithoutRestartShowsItsLastTextAgain()
     {
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
         var bubble = Kit.FindAny("GuideBubble").GetComponent<SpeechBubble>();
         bubble.restartLinearAfterLeave = false;
-        foreach (var l in new[] { "move 2 0 5", "wait 2", "press R trigger", "release R trigger", "wait 2", "press R trigger", "release R trigger", "wait 0.5", "move 2 0 12", "wait 0.5", "move 2 0 5", "wait 2" })
+        // A second player collider comes in with the body; one press still moves on by one text, so
+        // the guide has not finished (raised the global progress) after the first of its two.
+        Kit.Box(Kit.Obj("HeadCollider", GameHandler.instance.playerLiving.gameObject, null, "Player"), new Vector3(0.2f, 0.2f, 0.2f), true);
+        int progress = GameHandler.instance.playerLiving.GlobalProgress;
+        foreach (var l in new[] { "move 2 0 5", "wait 2", "press R trigger", "release R trigger", "wait 2" })
+        {
+            host.Run(l);
+        }
+        Assert.Equal(progress, GameHandler.instance.playerLiving.GlobalProgress);
+        foreach (var l in new[] { "press R trigger", "release R trigger", "wait 0.5", "move 2 0 12", "wait 0.5", "move 2 0 5", "wait 2" })
         {
             host.Run(l);
         }
