@@ -174,6 +174,7 @@ public class ProgressTests
         var host = TestHost.Start(TestHost.NewDataFolder());
         host.Run("wait 1");
         Object.Instantiate(Prefabs.Get("block_sacrifice_statue"), new Vector3(-6, 0, -8), Quaternion.identity);
+        // A second player collider comes in with the body; both triggers still sacrifice once.
         Kit.Box(Kit.Obj("HeadCollider", GameHandler.instance.playerLiving.gameObject, null, "Player"), new Vector3(0.2f, 0.2f, 0.2f), true);
         foreach (var l in new[] { "move -5.2 0 -8", "wait 0.2", "press L trigger", "wait 0.1", "press R trigger", "wait 0.1" })
         {
