@@ -198,8 +198,8 @@ public class EnemyTests
         host.Run("wait 0.1");
         Assert.True(human.animo.GetBool("parried"));
         host.Run("hand R at enemy_humanoid(Clone)");
-        host.Run("swing R 0 0.8 0");
-        host.Run("swing R 0 -0.4 0");
+        host.Run("swing R 0.8 0 0");
+        host.Run("swing R -0.8 0 0");
         Assert.Equal(20 - 5, human.GetComponent<EnemyBase>().health);
 
         // A turned slime's dent points along the hit in its own space.
