@@ -1276,7 +1276,6 @@ namespace UnityEngine
             n[9] = "Static";
             n[10] = "Item";
             n[11] = "OnlyStaticAndGround";
-            n[12] = "IgnoreRaycast";
             return n;
         }
 
