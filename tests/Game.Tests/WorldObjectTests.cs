@@ -54,7 +54,9 @@ public class WorldObjectTests
         var door = Kit.Obj("ProximityDoor", (Transform)null, new Vector3(-12, 0, 8));
         Kit.Obj("Leaf", door);
         Kit.Box(door, new Vector3(2, 3, 2), true, new Vector3(0, 1.5f, 0));
+#pragma warning disable CS0612 // the old door, kept in the code though no room uses it
         Kit.Add<DoorProximityOpen>(door, d => d.correspondingLock = Kit.Add<Lock>(Kit.Obj("DoorLock")));
+#pragma warning restore CS0612
         host.Run("move -12 0 8.5");
         host.Run("wait 0.2");
         host.Run("move -12 0 14");
