@@ -142,13 +142,20 @@ public class EnemyTests
     [Fact]
     public void AiWalksLevelOnARaisedFloorStopsAtDeathOverlapsVolleysTakesParriesAndTheKillerPlantTurnsToEitherSide()
     {
+        // A fresh start that waits, then spawns NAME through the console and closes it.
+        Commands StartAndSpawn(string name, float wait)
+        {
+            var started = TestHost.Start(TestHost.NewDataFolder());
+            started.Run("wait " + wait.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            started.Run("key C");
+            started.Run("type spawn " + name);
+            started.Run("key C");
+            return started;
+        }
+
         // A walker on a floor at height 5 comes at full speed, and with disableOnDeath its AI stops when it dies.
-        var host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1");
+        var host = StartAndSpawn("enemy_walker", 1f);
         var player = GameHandler.instance.playerLiving;
-        host.Run("key C");
-        host.Run("type spawn enemy_walker");
-        host.Run("key C");
         var walker = Object.FindObjectOfType<AIWalkToEnemy>();
         var floor = Kit.Obj("RaisedFloor", (Transform)null, new Vector3(0, 4.5f, 0), null, "Ground");
         Kit.Box(floor, new Vector3(10, 1, 10));
@@ -164,11 +171,7 @@ public class EnemyTests
 
         // Volleys that overlap (a shot every second, half a second between single shots) each
         // launch their own projectiles, also when the player has walked into one still held.
-        host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1");
-        host.Run("key C");
-        host.Run("type spawn enemy_bud");
-        host.Run("key C");
+        host = StartAndSpawn("enemy_bud", 1f);
         var bud = Object.FindObjectOfType<AIRandDirectionBud>();
         bud.shootInterval = 1f;
         bud.delayBetweenSingleProjectileShoot = 0.5f;
@@ -182,11 +185,7 @@ public class EnemyTests
         Assert.All(first, b => Assert.True(b == null || b.GetComponent<Rigidbody>().constraints == RigidbodyConstraints.None));
 
         // A humanoid that only takes damage when parried can be hurt after a parry without bullet time.
-        host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1.5");
-        host.Run("key C");
-        host.Run("type spawn enemy_humanoid");
-        host.Run("key C");
+        host = StartAndSpawn("enemy_humanoid", 1.5f);
         var human = Object.FindObjectOfType<AIHumanoidAttack>();
         human.onlyDamageWhenParried = true;
         human.parryDoesBulletTime = false;
@@ -203,11 +202,7 @@ public class EnemyTests
         Assert.Equal(20 - 5, human.GetComponent<EnemyBase>().health);
 
         // A turned slime's dent points along the hit in its own space.
-        host = TestHost.Start(TestHost.NewDataFolder());
-        host.Run("wait 1.5");
-        host.Run("key C");
-        host.Run("type spawn enemy_slime");
-        host.Run("key C");
+        host = StartAndSpawn("enemy_slime", 1.5f);
         host.Run("wait 0.3");
         var slime = Object.FindObjectOfType<SlimeDeform>();
         var dent = Vector3.zero;
